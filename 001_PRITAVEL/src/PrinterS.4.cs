@@ -1,0 +1,50 @@
+using System;
+using System.Data.SQLite;
+using Microsoft.CSharp.RuntimeBinder;
+using System.Drawing.Drawing2D;
+using System.Drawing.Printing;
+using System.Linq.Expressions;
+using System.Net.Http;
+
+
+using System.Runtime.CompilerServices;
+using System.Windows.Forms;
+using Cyrillic.Convert;
+using DnsClient;
+using PRITAVEL.ucForms;
+using Microsoft.Win32;
+using QRCoder;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System.Management;
+
+namespace PRITAVEL
+{
+    internal partial class PrinterS
+    {
+        /// <summary>
+        /// Returns true only when the receipt is a copy of a refund, meaning it gets a customer
+        /// signature line; every other invoice and transaction combination returns false.
+        /// </summary>
+        private bool PotpisKupca(dynamic req)
+		{
+			bool result;
+			
+			dynamic invoiceType = req.invoiceType.ToString().ToLower();
+			dynamic transactionType = req.transactionType.ToString().ToLower();
+			
+			// Each field can arrive as a numeric code or a name, so both forms are accepted; a
+			// lowercase input like "Copy" still matches "copy".
+			if ((invoiceType.Equals("2") || invoiceType.Equals("copy")) && (transactionType.Equals("1") || transactionType.Equals("refund")))
+			{
+				result = true;
+			}
+			else
+			{
+				result = false;
+			}
+			
+			return result;
+		}
+    }
+}

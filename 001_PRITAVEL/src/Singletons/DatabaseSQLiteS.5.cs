@@ -1,0 +1,375 @@
+using PRITAVEL.Data;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.Text;
+
+namespace PRITAVEL.Singletons
+{
+    partial class DatabaseSQLiteS
+    {
+        public string GetIzvestajPoArtiklima(string forDay)
+        {
+            List<string> artikli = new List<string>();
+            List<float> cene = new List<float>();
+
+
+            var sqlite = sqlite_conn.CreateCommand();
+
+            sqlite.CommandText = @"select DISTINCT s.naziv_robe, s.prod_cena, s.poreska_tarifa, s.izlaz from racun_s s INNER join racun_z z on s.pfr_broj_racuna = z.pfr_broj_racuna where (z.pfr_vrsta_racuna = 'NORMAL' or z.pfr_vrsta_racuna = 'ADVANCE') and z.pfr_datum like @dan";
+            sqlite.Parameters.AddWithValue("@dan", forDay + "%");
+            SQLiteDataReader sqlResult = sqlite.ExecuteReader();
+
+            List<string> porezi = new List<string>();
+            List<float> izlazi = new List<float>();
+
+            while (sqlResult.Read())
+            {
+                porezi.Add(sqlResult.GetString(2));
+                izlazi.Add(sqlResult.GetFloat(3));
+
+                artikli.Add(sqlResult.GetString(0));
+                cene.Add(sqlResult.GetFloat(1));
+            }
+
+            StringBuilder result = new StringBuilder();
+
+            result.AppendLine("==========IZVESTAJ PO ARTIKLIMA=========");
+
+            // DateTime.Parse uses the current culture, so forDay must be parseable both here and
+            // as a prefix of pfr_datum in the LIKE match.
+            result.AppendLine(FR("Za dan: ", DateTime.Parse(forDay).ToString("dd.MM.yyyy"), 40));
+            result.AppendLine(FR("Vreme izvestaja:", DateTime.Now.ToString("dd.MM.yyyy hh:mm:ss"), 40));
+
+            result.AppendLine("========================================");
+            result.AppendLine("NAZIV         Kol.      Cena      PROMET");
+            result.AppendLine("----------------------------------------");
+
+           float ukupano = 0;
+
+            for (int t = 0; t < artikli.Count; t++)
+            {
+                // Each DISTINCT (name, price, tariff, izlaz) row is re-queried without the date
+                // filter, so the per-item totals cover every day's receipts, not just forDay. The
+                // float values are concatenated into the SQL text, so matching depends on how they
+                // format under the current culture.
+                string ddd = "select s.poreska_tarifa, s.izlaz, s.prod_cena from racun_s s inner join racun_z z on z.pfr_broj_racuna = s.pfr_broj_racuna where(z.pfr_vrsta_racuna = 'NORMAL' or z.pfr_vrsta_racuna = 'ADVANCE') and naziv_robe = @naziv and prod_cena = " + cene[t] + " and poreska_tarifa = @tarifa and izlaz = " + izlazi[t] + ";";
+                var sqlite2 = new SQLiteCommand(ddd, sqlite_conn);
+                sqlite2.Parameters.AddWithValue("@naziv", artikli[t]);
+                sqlite2.Parameters.AddWithValue("@tarifa", porezi[t]);
+                SQLiteDataReader sqlResult2 = sqlite2.ExecuteReader();
+
+                string restart = artikli[t] + "(";
+                
+                    float ukupno = 0, kolicinaUK = 0;
+
+                    List<string> poresiPoArtiklu = new List<string>();
+                    
+                    while (sqlResult2.Read())
+                    {
+                        var po = sqlResult2.GetString(0);
+                        var ki = sqlResult2.GetFloat(1);
+                        var ce = sqlResult2.GetFloat(2);
+
+                        // Each character of the tariff string is taken as one tax label, and
+                        // labels are collected once per item in order of first appearance. For
+                        // example "AB" then "B" gives A, B.
+                        for (int i = 0; i < po.Length; i++)
+                        {
+                            var p = po[i];
+
+                            if (!poresiPoArtiklu.Contains(p.ToString()))
+                                poresiPoArtiklu.Add(p.ToString());
+                        }
+
+                        ukupno += ki;
+                        // izlaz is treated as line turnover and prod_cena as unit price, so
+                        // quantity is izlaz / price. Example: izlaz 300 at price 150 adds 2 to the
+                        // quantity. A zero price gives infinity or NaN here.
+                        kolicinaUK += ki / ce;
+                    }
+
+                    int uk = 0;
+
+                    for (int p = 0; p < poresiPoArtiklu.Count; p++)
+                    {
+                        restart += poresiPoArtiklu[p];
+
+                        if (uk < (poresiPoArtiklu.Count - 1))
+                            restart += ",";
+
+                        uk++;
+                    }
+
+                    restart += ")";
+
+                    // Tax is added on top of the summed izlaz, so PROMET and the grand total
+                    // include tax while quantity stays as computed above.
+                    ukupno += TaxRetesS.Ins.calcPorez(ukupno, kolicinaUK, poresiPoArtiklu);
+                    ukupano += ukupno;
+
+                // Names whose label with its tariff suffix is longer than 14 characters no longer
+                // fit in the NAZIV column. They are printed on their own lines in 40-character
+                // chunks, and the numbers follow on a separate line indented by 14 spaces.
+                if (restart.Length > 14)
+                {
+                    while (restart.Length > 40)
+                    {
+                        result.AppendLine(FR(restart.Substring(0, restart.Length >= 40 ? 40 : restart.Length), "", 40));
+                        restart = restart.Substring(40, restart.Length - 40);
+                    }
+
+                    if (restart.Length > 0)
+                        result.AppendLine(FR(restart, "", 40));
+
+                    // The nested FR calls right-align quantity ending at column 18, price ending
+                    // at 28, and PROMET ending at 40, matching the header above.
+                    result.AppendLine(FR(FR(FR("              ", FF(kolicinaUK), 18), FF(cene[t]), 28), FF(ukupno), 40));
+                }
+                else
+                    result.AppendLine(FR(FR(FR(restart, FF(kolicinaUK), 18), FF(cene[t]), 28), FF(ukupno), 40));
+            }
+            result.AppendLine("----------------------------------------");
+            result.AppendLine(FR("Ukupno:", FF(ukupano), 40));
+            result.AppendLine("========================================");
+
+            result.AppendLine("=============KRAJ IZVESTAJA=============");
+
+            return result.ToString();
+        }
+        private string FR(string left, string right, int l = 40)
+        {
+            // If left and right together exceed l, razmak is negative and no padding is added, so
+            // the line runs past width l instead of being cut.
+            int razmak = l - (left.Length + right.Length);
+            StringBuilder sb = new StringBuilder();
+
+            sb.Append(left);
+
+            // The loop body is empty and the space is appended in the increment part, once per
+            // column of padding.
+            for (int i = 0; i < razmak; i++, sb.Append(" ")) ;
+
+            sb.Append(right);
+
+            return sb.ToString();
+        }
+        public string FF(float f)
+        {
+            return f.ToString("###,0.00", numberFormat);
+        }
+
+        public string FP(float f)
+        {
+            // The pattern "00" before the decimal point forces at least two integer digits. For
+            // example 5 gives 05.00 where FF gives 5.00.
+            return f.ToString("###,00.00", numberFormat);
+        }
+
+        public string GetCSVZero(int tipRacuna, int tipTransakcije, string odDatuma, string doDatuma)
+        {
+            string sql = "";
+
+            // Both branches build the same SQL and the GetTip outputs are not used, so tipRacuna
+            // and tipTransakcije do not change this query.
+            if (tipTransakcije == 9)
+            {
+                // The missing second and third tax slots become '' and 0 through ifnull, which
+                // lets CSVZeroHelper skip them by the empty tariff.
+                sql = "SELECT s.izlaz, z.porez_tarifa_1, z.porez_iznos_1, z.porez_stopa_1, ifnull(z.porez_tarifa_2, ''), ifnull(z.porez_iznos_2, 0), ifnull(z.porez_stopa_2, 0), ifnull(z.porez_tarifa_3, ''), ifnull(z.porez_iznos_3, 0), ifnull(z.porez_stopa_3,0) FROM racun_z z INNER JOIN racun_s s on z.pfr_broj_racuna = s.pfr_broj_racuna WHERE z.pfr_vrsta_racuna = 'NORMAL' and z.pfr_vrsta_transakcije = 'SALE' and z.pfr_datum >= @odDatuma and z.pfr_datum <= @doDatuma;";
+
+            }
+            else
+            {
+                GetTip(tipRacuna, tipTransakcije, out string a, out string b);
+                sql = "SELECT s.izlaz, z.porez_tarifa_1, z.porez_iznos_1, z.porez_stopa_1, ifnull(z.porez_tarifa_2, ''), ifnull(z.porez_iznos_2, 0), ifnull(z.porez_stopa_2, 0), ifnull(z.porez_tarifa_3, ''), ifnull(z.porez_iznos_3, 0), ifnull(z.porez_stopa_3,0) FROM racun_z z INNER JOIN racun_s s on z.pfr_broj_racuna = s.pfr_broj_racuna WHERE z.pfr_vrsta_racuna = 'NORMAL' and z.pfr_vrsta_transakcije = 'SALE' and z.pfr_datum >= @odDatuma and z.pfr_datum <= @doDatuma;";
+            }
+
+            var cmd = new SQLiteCommand(sql, sqlite_conn);
+            cmd.Parameters.AddWithValue("@odDatuma", odDatuma);
+            cmd.Parameters.AddWithValue("@doDatuma", doDatuma);
+            var sqlite = cmd.ExecuteReader();
+
+            List<CSVPorez> porezi = new List<CSVPorez>();
+            StringBuilder sb = new StringBuilder();
+
+            while (sqlite.Read())
+            {
+                var izlaz = sqlite.GetFloat(0);
+
+                string t1 = sqlite.GetString(1);
+                float i1 = sqlite.GetFloat(2);
+                float s1 = sqlite.GetFloat(3);
+
+                string t2 = sqlite.GetString(4);
+                float i2 = sqlite.GetFloat(5);
+                float s2 = sqlite.GetFloat(6);
+
+                string t3 = sqlite.GetString(7);
+                float i3 = sqlite.GetFloat(8);
+                float s3 = sqlite.GetFloat(9);
+
+                // The receipt's izlaz is passed with every tax slot it carries, so a receipt with
+                // two rates adds its izlaz to the bruto of both.
+                CSVZeroHelper(porezi, t1, i1, s1, izlaz);
+                CSVZeroHelper(porezi, t2, i2, s2, izlaz);
+                CSVZeroHelper(porezi, t3, i3, s3, izlaz);
+            }
+
+            for (int i = 0; i < porezi.Count; i++)
+            {
+                var p = porezi[i];
+
+                sb.AppendLine(p.oznaka + ", " + p.stopa + ", " + p.bruto + ", " + p.porez);
+            }
+
+
+            return sb.ToString();
+        }
+
+        /// <summary>
+        /// Aggregates by the pair (tariff, rate). The same label with a different rate gets its own
+        /// row. When several rows match, the last one wins.
+        /// </summary>
+        private void CSVZeroHelper(List<CSVPorez> list, string tarifa, float iznos, float stopa, float totalAmount)
+        {
+            if (tarifa.Length == 0)
+                return;
+
+            CSVPorez csv = null;
+
+            for (int i = 0; i < list.Count; i++)
+            {
+                if (list[i].oznaka.Equals(tarifa))
+                {
+                    if (list[i].stopa != stopa)
+                        continue;
+
+                    csv = list[i];
+                }
+            }
+
+            if (csv == null)
+            {
+                csv = new CSVPorez();
+                csv.oznaka = tarifa;
+                csv.porez = iznos;
+                csv.stopa = stopa;
+                // Here bruto means izlaz plus tax. Example: izlaz 100 with tax 20 gives 120.
+                csv.bruto = (totalAmount + iznos);
+
+                list.Add(csv);
+            }
+            else
+            {
+                csv.porez += iznos;
+                csv.bruto += (totalAmount + iznos);
+            }
+        }
+
+        public string GetCSVOne(int tipRacuna, int tipTransakcije, string odDatuma, string doDatuma)
+        {
+            GetTip(tipRacuna, tipTransakcije, out string a, out string b);
+
+
+            // The query joins racun_s, so a header's payment amounts are counted once for every
+            // item row of that receipt.
+            string sql = "SELECT z.uplata_cek, z.uplata_kes, z.uplata_kartica, z.uplata_mobilni_novac, z.uplata_ostalo, z.uplata_vaucer, z.uplata_virman  FROM racun_z z INNER JOIN racun_s s on z.pfr_broj_racuna = s.pfr_broj_racuna WHERE z.pfr_vrsta_racuna = @vrstaRacuna and z.pfr_vrsta_transakcije = @vrstaTransakcije and z.pfr_datum >= @odDatuma and z.pfr_datum <= @doDatuma;";
+
+            // Code 9 drops the transaction-type filter. The @vrstaTransakcije parameter is only
+            // bound when that placeholder is present.
+            if (tipTransakcije == 9)
+                sql = "SELECT z.uplata_cek, z.uplata_kes, z.uplata_kartica, z.uplata_mobilni_novac, z.uplata_ostalo, z.uplata_vaucer, z.uplata_virman  FROM racun_z z INNER JOIN racun_s s on z.pfr_broj_racuna = s.pfr_broj_racuna WHERE z.pfr_vrsta_racuna = @vrstaRacuna and z.pfr_datum >= @odDatuma and z.pfr_datum <= @doDatuma;";
+
+
+            var cmd = new SQLiteCommand(sql, sqlite_conn);
+            cmd.Parameters.AddWithValue("@vrstaRacuna", a);
+            if (tipTransakcije != 9)
+                cmd.Parameters.AddWithValue("@vrstaTransakcije", b);
+            cmd.Parameters.AddWithValue("@odDatuma", odDatuma);
+            cmd.Parameters.AddWithValue("@doDatuma", doDatuma);
+            var sqlite = cmd.ExecuteReader();
+
+            List<CSVOne> csv = new List<CSVOne>();
+
+            StringBuilder sb = new StringBuilder();
+
+            while (sqlite.Read())
+            {
+                float ieke = sqlite.GetFloat(0);
+                float kesi = sqlite.GetFloat(1);
+                float kartici = sqlite.GetFloat(2);
+                float mobilni = sqlite.GetFloat(3);
+                float ostalo = sqlite.GetFloat(4);
+                float vaucer = sqlite.GetFloat(5);
+                float virman = sqlite.GetFloat(6);
+
+                CSVOneHelper(csv, "Ček", ieke);
+                CSVOneHelper(csv, "Keš", kesi);
+                CSVOneHelper(csv, "Kartica", kartici);
+                CSVOneHelper(csv, "Mobilni novac", mobilni);
+                CSVOneHelper(csv, "Ostalo", ostalo);
+                CSVOneHelper(csv, "Vaučer", vaucer);
+                CSVOneHelper(csv, "Virman", virman);
+            }
+
+            // Deposit and withdrawal totals take every row of uplata_isplata. They are not limited
+            // by the date range or the receipt type.
+            sql = "select uplata, isplata from uplata_isplata;";
+            sqlite = new SQLiteCommand(sql, sqlite_conn).ExecuteReader();
+
+            float uplate = 0, isplate = 0;
+
+            while (sqlite.Read())
+            {
+                uplate += sqlite.GetFloat(0);
+                isplate += sqlite.GetFloat(1);
+            }
+
+            sb.AppendLine("uplate: " + uplate.ToString());
+            sb.AppendLine("isplate: " + isplate.ToString());
+
+            for (int i = 0; i < csv.Count; i++)
+            {
+                sb.AppendLine(csv[i].oznaka + ", " + csv[i].iznos);
+            }
+
+            return sb.ToString();
+
+        }
+
+        /// <summary>
+        /// Zero amounts are skipped, so a payment method only gets a line in the output once it has
+        /// a nonzero total.
+        /// </summary>
+        private void CSVOneHelper(List<CSVOne> list, string oznaka, float iznos)
+        {
+            if (iznos == 0)
+                return;
+
+            CSVOne csv = null;
+
+            for (int i = 0; i < list.Count; i++)
+            {
+                if (list[i].oznaka.Equals(oznaka))
+                {
+                    csv = list[i];
+                }
+            }
+
+            if (csv == null)
+            {
+                csv = new CSVOne();
+                csv.oznaka = oznaka;
+                csv.iznos = iznos;
+
+                list.Add(csv);
+            }
+            else
+            {
+                csv.iznos += iznos;
+            }
+        }
+    }
+}
