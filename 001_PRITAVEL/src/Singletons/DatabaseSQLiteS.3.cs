@@ -67,7 +67,7 @@ namespace PRITAVEL.Singletons
 
         public void SaveJsonDB()
         {
-            FileS.WriteAllText(@"\data\db.json", StringProtectS.Instance.Crypt(JsonConvert.SerializeObject(this)));
+            FileS.WriteAllText(FileS.GetAppBaseDir() + @"\data\db.json", StringProtectS.Instance.Crypt(JsonConvert.SerializeObject(this)));
         }
 
         public void INSERT_KASIR(string ime, string pwd)

@@ -65,12 +65,12 @@ namespace PRITAVEL.Singletons
             poslednjiPresek = DateTime.Now;
 
             // Without the settings file, the last report time stays at the moment Init started.
-            if (File.Exists("\\data\\db.json"))
+            if (File.Exists(FileS.GetAppBaseDir() + "\\data\\db.json"))
             {
                 try
                 {
                     // ovde ce se desiti zadrska prilikom deserijalizacije
-                    dynamic jsonObject = JsonConvert.DeserializeObject(StringProtectS.Instance.Decrypt(FileS.ReadAllText("\\data\\db.json")));
+                    dynamic jsonObject = JsonConvert.DeserializeObject(StringProtectS.Instance.Decrypt(FileS.ReadAllText(FileS.GetAppBaseDir() + "\\data\\db.json")));
                     // If decryption, parsing or the field read fails, the exception is swallowed
                     // and poslednjiPresek keeps the DateTime.Now value set above, so a damaged
                     // file counts as a fresh start.
