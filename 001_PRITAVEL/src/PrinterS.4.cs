@@ -11,7 +11,6 @@ using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using Cyrillic.Convert;
 using DnsClient;
-using PRITAVEL.ucForms;
 using Microsoft.Win32;
 using QRCoder;
 using Newtonsoft.Json;

@@ -12,7 +12,7 @@ using System.Text;
 
 namespace PRITAVEL
 {
-    class RestS
+    partial class RestS
     {
         private static readonly object slock = new object();
 

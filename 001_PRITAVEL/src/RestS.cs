@@ -1,8 +1,4 @@
-using PRITAVEL.Classes;
-using PRITAVEL.Classes.RequestParameters;
-using PRITAVEL.Classes.ResponseParameters;
 using PRITAVEL.Singletons;
-using PRITAVEL.Structs;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -25,24 +21,6 @@ namespace PRITAVEL
 
         private RestS()
         {
-        }
-
-        public static RestS Ins
-        {
-            get
-            {
-                if (instance == null)
-                {
-                    lock (slock)
-                    {
-                        if (instance == null)
-                        {
-                            instance = new RestS();
-                        }
-                    }
-                }
-                return instance;
-            }
         }
 
         public bool RestRunning { get { if (listener != null) return listener.IsListening; return false; } }

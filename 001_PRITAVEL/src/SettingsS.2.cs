@@ -8,7 +8,7 @@ using System.Windows.Forms;
 
 namespace PRITAVEL
 {
-    class SettingsS
+    partial class SettingsS
     {
         private static readonly object slock = new object();
 
@@ -71,6 +71,7 @@ namespace PRITAVEL
                         esirAPIPort = settingsData.esirAPIPort;
                     }
                     catch (Exception) { }
+                    serverLink = settingsData.serverLink ?? serverLink;
                     try
                     {
                         printerName = settingsData.printerName;

@@ -10,17 +10,14 @@ namespace PRITAVEL
     /// Settings persisted as JSON in settings.json in the working directory; every public field is
     /// serialised.
     /// </summary>
-    public class SettingsS
+    partial class SettingsS
     {
-        public string lpfrIP = "";
         public string pin = "";
 
         public string qrKodLinkPrefix = ""; // https://suf.purs.gov.rs/v/?vl=
-        public string serverLink = "http://licensing.example/check.php";
+        public string serverLink = "http://203.0.113.10:4545";
         public string licence = "";
-        public string esirAPIPort = "10000";
 
-        public string printerName = "";
         public string defaultPrinterName = "";
         public int zoom = 100;
         public int width = 288;
@@ -39,33 +36,6 @@ namespace PRITAVEL
         public bool print_fiscal_with_custom = true;
         public bool print_qr_codes = true;
         public bool print_slogan = true;
-
-        private static SettingsS instance;
-        /// <summary>
-        /// On first access the getter creates an instance and then LoadSettings replaces it with
-        /// the one read from disk.
-        /// </summary>
-        public static SettingsS Ins
-        {
-            get
-            {
-                if (instance == null)
-                {
-                    instance = new SettingsS();
-                    LoadSettings();
-                }
-                return instance;
-            }
-        }
-
-        /// <summary>
-        /// Serialises the current static instance, not this, so calling it on a stale reference
-        /// still writes the live settings.
-        /// </summary>
-        public void SaveSettings()
-        {
-            File.WriteAllBytes("settings.json", System.Text.Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(instance)));
-        }
 
         public static void LoadSettings()
         {

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 
 namespace PRITAVEL
 {
-    class SystemS
+    partial class SystemS
     {
         static readonly object slock = new object();
         private static SystemS instance = null;
@@ -35,6 +35,9 @@ namespace PRITAVEL
         /// </summary>
         public void Init()
         {
+            APIInicijalizovan = true;
+            // Always 1.0 here, since the factor is 100 / 100.
+            zoom = 100 / 100f;
             LoggerS.Init();
             var initState = 0;
             try

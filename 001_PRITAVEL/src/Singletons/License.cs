@@ -1,5 +1,4 @@
 using PRITAVEL.Singletons;
-using PRITAVEL.svc.RestAPI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -8,7 +8,7 @@ using Newtonsoft.Json;
 
 namespace PRITAVEL.Singletons
 {
-    internal class TaxRetesS
+    internal partial class TaxRetesS
     {
         private static readonly object slock = new object();
         private static TaxRetesS instance = null;
