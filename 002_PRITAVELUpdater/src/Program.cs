@@ -13,7 +13,21 @@ namespace PRITAVEL_Updater
 {
     class Program
     {
-        private static string license_server = "http://203.0.113.17:4545";
+        // The server address is the ESIR's "serverLink" setting (data\settings.json); this address is the default.
+        private static string license_server = ServerLink("http://203.0.113.17:4545");
+
+        private static string ServerLink(string fallback)
+        {
+            try
+            {
+                string link = (string)Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + "\\data\\settings.json"))["serverLink"];
+                if (!string.IsNullOrWhiteSpace(link)) return link.TrimEnd('/');
+            }
+            catch (Exception)
+            {
+            }
+            return fallback;
+        }
 
         static void Main(string[] args)
         {

@@ -47,8 +47,8 @@ namespace PRITAVEL.Singletons
         private string licence_path;
         private string licence_path_backup;
 
-        private static string license_server = "http://203.0.113.10:4545";
-        private static string lpfr_server_check_ep = license_server + "/lpfr/v2/check-online";
+        private static string license_server => SettingsS.Ins.serverLink;
+        private static string lpfr_server_check_ep => license_server + "/lpfr/v2/check-online";
 
         private static HttpClientHandler handler = null;
         private static HttpClient client = null;
