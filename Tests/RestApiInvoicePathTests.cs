@@ -1,0 +1,100 @@
+// The invoice path behind the licence check, in this process: the licence stand-in refuses every
+// licence, so these call ProcessInvoiceS and RestS.GetInvoiceRequestRAW directly, with the
+// database in this test's folder and an LPFR stand-in whose PIN is already entered.
+using System;
+using System.Data.SQLite;
+using System.Diagnostics;
+using System.Net.Http;
+using System.Text;
+using PRITAVEL;
+using PRITAVEL.Data;
+using PRITAVEL.Singletons;
+using Xunit;
+
+namespace ESIR.Tests
+{
+    public sealed class InvoicePathFixture : IDisposable
+    {
+        readonly Process lpfr;
+
+        public InvoicePathFixture()
+        {
+            int port = EsirProcess.FreePort();
+            string url = "http://127.0.0.1:" + port + "/api/v3";
+            lpfr = EsirProcess.StartMono(System.IO.Path.Combine(EsirProcess.RepoBin, "stubs", "FiscalApi.exe"), $"--role lpfr --port {port} --pin {EsirProcess.Pin}", EsirProcess.RepoBin);
+            try
+            {
+                EsirProcess.WaitFor(() => EsirProcess.Answers(url + "/attention"), "the LPFR stand-in");
+                using (var c = new HttpClient())
+                    Assert.Contains("0100", c.PostAsync(url + "/pin", new StringContent(EsirProcess.Pin, Encoding.ASCII, "application/json")).Result.Content.ReadAsStringAsync().Result);
+                SettingsS.Ins.lpfrIP = url;
+                APIClientS.Ins.Init();
+                FileS.HideImportantFolders();
+                DatabaseSQLiteS.Ins.Init();
+                // The stand-in counts receipts from 1 again, so receipts of earlier runs go.
+                Execute("delete from racun_s; delete from racun_z;");
+            }
+            catch (Exception)
+            {
+                Dispose();
+                throw;
+            }
+        }
+
+        /// <summary>Runs SQL on the ESIR's database file; returns the first column of the first row.</summary>
+        public object Execute(string sql, string requestId = "")
+        {
+            using (var conn = new SQLiteConnection("Data Source=" + FileS.GetAppBaseDir() + "\\data\\database.db"))
+            {
+                conn.Open();
+                var cmd = new SQLiteCommand(sql, conn);
+                cmd.Parameters.AddWithValue("@id", requestId);
+                return cmd.ExecuteScalar();
+            }
+        }
+
+        public void Dispose() => EsirProcess.Kill(lpfr.Id);
+    }
+
+    public class RestApiInvoicePathTests : IClassFixture<InvoicePathFixture>
+    {
+        readonly InvoicePathFixture db;
+
+        public RestApiInvoicePathTests(InvoicePathFixture db) { this.db = db; }
+
+        [Fact]
+        public void Invoice_IsSignedStoredAndInTheCutOffReport()
+        {
+            string requestId = "req-" + Guid.NewGuid().ToString("N");
+            // No cashier in the request: the selected one signs.
+            DatabaseSQLiteS.Ins.currentCahsier = "Mika";
+            string invoice = "{\"invoiceType\":\"Normal\",\"transactionType\":\"Sale\",\"items\":[{\"name\":\"Hleb\",\"quantity\":2,\"unitPrice\":60," +
+                "\"labels\":[\"Ђ\"],\"totalAmount\":120}],\"payment\":[{\"amount\":120,\"paymentType\":\"Cash\"}]}";
+
+            Assert.True(ProcessInvoiceS.Ins.ProcessInvoice(invoice, requestId, false, 0, 0, 0, "", 0, 0, null, out string reply), reply);
+            Assert.Contains("signature", reply);
+            Assert.Equal(reply, FileS.LoadFromJidDir(requestId, out bool saved).TrimEnd());
+            Assert.Equal("Mika NORMAL SALE 120", db.Execute("select kasir || ' ' || pfr_vrsta_racuna || ' ' || pfr_vrsta_transakcije || ' ' || cast(uplata_kes as int) from racun_z where request_id = @id", requestId));
+            Assert.Equal(1L, db.Execute("select count(*) from racun_s s join racun_z z on s.pfr_broj_racuna = z.pfr_broj_racuna where z.request_id = @id and s.naziv_robe = 'Hleb'", requestId));
+
+            string report = DatabaseSQLiteS.Ins.GetPresekStanjaDnevniIzvestajForPrint("");
+            Assert.Contains("PRESEK STANJA", report);
+            Assert.Contains("Mika", report);
+            Assert.Matches(@"Gotovina: +120,00", report);
+        }
+
+        [Fact]
+        public void ArticleTransaction_WithAnUnknownArticle_IsRefused()
+        {
+            var request = new ArtiklTransactionRequest
+            {
+                invoiceType = "Normal",
+                transactionType = "Sale",
+                items = new[] { new Item { sifra_robe = "NEMA-" + Guid.NewGuid().ToString("N"), kolicina = 1, tax_labels = new[] { "Ђ" } } },
+                uplata_kes = 60
+            };
+            Assert.Equal("", RestS.Ins.GetInvoiceRequestRAW(request, out var artikli));
+            Assert.Empty(artikli);
+        }
+    }
+}
