@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using PRITAVEL;
 using PRITAVEL.Singletons;
@@ -11,7 +12,7 @@ namespace ESIR.Tests
     public class LicenceTests
     {
         [Fact]
-        public void ClientDataReachesConfiguredServer_AndSettingsLicenceDialogShowsRefusal()
+        public void ClientDataReachesConfiguredServer_AndSettingsDialogListsPrinters_AndLicenceIsRefused()
         {
             string data = Path.Combine(Path.GetTempPath(), "esir-lic-" + Path.GetRandomFileName());
             Process server = Hosts.StandIn("LicenceServer", $"--data \"{data}\"", out int port);
@@ -27,6 +28,7 @@ namespace ESIR.Tests
 
                     var settings = new SettingsForm();
                     settings.Show();
+                    Assert.Contains("PDF", Ui.Find<ComboBox>(settings, "printer_combo").Items.Cast<object>().Select(o => o.ToString()));
                     string message = null, state = null;
                     Ui.WhenOpen<FormLicenca>(dialog =>
                     {

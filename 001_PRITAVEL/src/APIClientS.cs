@@ -145,6 +145,8 @@ namespace PRITAVEL
             try
             {
                 var content = new StringContent(invoiceRequestRaw, Encoding.UTF8, "application/json");
+                // The LPFR keeps the reply under this id, which lpfr_invoice_get asks for below.
+                content.Headers.Add("RequestId", headerRequestId);
                 var req = client.PostAsync(SettingsS.Ins.lpfrIP + "/invoices", content).GetAwaiter();
 
                 var responseReq = req.GetResult();
