@@ -18,6 +18,6 @@ JSON
 for port in 7555 7556 4545; do
     for i in $(seq 1 100); do (echo > /dev/tcp/127.0.0.1/$port) 2>/dev/null && break; sleep 0.1; done
 done
-mono bin/BRIRIRIO-ESIR.exe "$@"
+mono "$ROOT/bin/BRIRIRIO-ESIR.exe" "$@"
 # The ESIR may have handed over to its updater or restarted itself: wait until none is left.
-while pgrep -f "BRIRIRIO-ESIR" >/dev/null; do sleep 2; done
+while pgrep -f "$ROOT/bin/.*BRIRIRIO-ESIR" >/dev/null; do sleep 2; done

@@ -75,6 +75,8 @@ namespace PRITAVEL
             Thread thread = new Thread(() =>
             {
                 SystemS.Ins.Init();
+                // SystemS.Init reads the settings, after Form1_Load filled the box from the defaults.
+                Invoke(new MethodInvoker(() => lpfr_ip_textbox.Text = SettingsS.Ins.lpfrIP));
 
                 // With no saved IP the LPFR is not contacted at startup.
                 if(SettingsS.Ins.lpfrIP.Length != 0)
