@@ -19,12 +19,10 @@ namespace ESIR.Tests
 
         public InvoicePathFixture()
         {
-            int port = EsirProcess.FreePort();
+            lpfr = Hosts.StandIn("FiscalApi", "--role lpfr --pin " + EsirProcess.Pin, out int port);
             string url = "http://127.0.0.1:" + port + "/api/v3";
-            lpfr = EsirProcess.StartMono(System.IO.Path.Combine(EsirProcess.RepoBin, "stubs", "FiscalApi.exe"), $"--role lpfr --port {port} --pin {EsirProcess.Pin}", EsirProcess.RepoBin);
             try
             {
-                EsirProcess.WaitFor(() => EsirProcess.Answers(url + "/attention"), "the LPFR stand-in");
                 using (var c = new HttpClient())
                     Assert.Contains("0100", c.PostAsync(url + "/pin", new StringContent(EsirProcess.Pin, Encoding.ASCII, "application/json")).Result.Content.ReadAsStringAsync().Result);
                 SettingsS.Ins.lpfrIP = url;
@@ -53,7 +51,7 @@ namespace ESIR.Tests
             }
         }
 
-        public void Dispose() => EsirProcess.Kill(lpfr.Id);
+        public void Dispose() => Hosts.Stop(lpfr);
     }
 
     public class RestApiInvoicePathTests : IClassFixture<InvoicePathFixture>
