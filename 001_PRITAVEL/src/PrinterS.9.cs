@@ -44,11 +44,11 @@ namespace PRITAVEL
                 {
                     sb.AppendLine(FR("Чек: ", a.FormatFloatDecimals(lgJopa), CHARS_PER_LINE, language));
                 }
-                else if (text.Equals("voucher") || text.Equals("4"))
+                else if (text.Equals("voucher") || text.Equals("5"))
                 {
                     sb.AppendLine(FR("Ваучер: ", a.FormatFloatDecimals(lgJopa), CHARS_PER_LINE, language));
                 }
-                else if (text.Equals("wiretransfer") || text.Equals("5"))
+                else if (text.Equals("wiretransfer") || text.Equals("4"))
                 {
                     sb.AppendLine(FR("Пренос на рачун: ", a.FormatFloatDecimals(lgJopa), CHARS_PER_LINE, language));
                 }

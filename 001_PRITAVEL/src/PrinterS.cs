@@ -35,20 +35,24 @@ namespace PRITAVEL
         PrintController printController = new StandardPrintController();
 
         PrivateFontCollection pfc;
+        // The receipt font. Mono's libgdiplus cannot measure a font of a private collection, so
+        // there the installed font of the same name is used.
+        internal FontFamily fontFamily;
         QRCoder.QRCodeGenerator qrGenerator = new QRCoder.QRCodeGenerator();
 
         const int CHARS_PER_LINE = 32;
 
         private PrinterS()
         {
-            // Save font files to local directory
-            string cDrive = @"C:\def_font.ttf";
+            // Save the font file to the program's folder
+            string fontPath = PRITAVEL.Singletons.FileS.GetAppBaseDir() + "def_font.ttf";
             // Overwrites any existing file at this path on each construction.
-            File.WriteAllBytes(cDrive, PRITAVEL.Properties.Resources.lucida_console);
+            File.WriteAllBytes(fontPath, PRITAVEL.Properties.Resources.lucida_console);
 
             // Load font
             pfc = new PrivateFontCollection();
-            pfc.AddFontFile(cDrive);
+            pfc.AddFontFile(fontPath);
+            fontFamily = Type.GetType("Mono.Runtime") == null ? pfc.Families[0] : new FontFamily(pfc.Families[0].Name);
         }
 
         public bool PrintReceipt(dynamic respJO, dynamic req, String advanceDT, int language, float advancePaid, float advanceTax, int printRequestId, List<Artikl> artikli = null)
@@ -83,9 +87,9 @@ namespace PRITAVEL
                     receipt3 = receipt[receipt.Length - 1];
 
                 float fontSize = SettingsS.Ins.printerFontSize;
-                Image receiptIMG1 = TextToImage(receipt1.ToString(), new Font(pfc.Families[0], fontSize));
+                Image receiptIMG1 = TextToImage(receipt1.ToString(), new Font(fontFamily, fontSize));
                 var receipt2 = VerifUrlToImage(respJO.verificationUrl.ToString());
-                Image receiptIMG3 = TextToImage(receipt3, new Font(pfc.Families[0], fontSize));
+                Image receiptIMG3 = TextToImage(receipt3, new Font(fontFamily, fontSize));
                 float qrCodeSize = SettingsS.Ins.printerQRCodeSize;
                 setDPI(receipt2, qrCodeSize, qrCodeSize);
                 // Converts millimetres to pixels at 96 DPI (96 / 25.4 ≈ 3.7795), so a 40 mm QR
@@ -94,16 +98,16 @@ namespace PRITAVEL
 
                 p.PrintPage += delegate (object sender1, PrintPageEventArgs e1)
                 {
-                    using (Graphics gfx = e1.Graphics)
-                    {
-                        gfx.DrawImage(receiptIMG1, new Point(1, 0));
+                    // The page's Graphics belongs to the print controller, which ends the page with
+                    // it: disposing it here crashes Mono's printing.
+                    Graphics gfx = e1.Graphics;
+                    gfx.DrawImage(receiptIMG1, new Point(1, 0));
 
-                        // The QR code is drawn as a square directly under the first text block.
-                        // The last block starts qrWidthPX lower, so the sizes must match.
-                        gfx.DrawImage((Image)receipt2, new Rectangle(0, receiptIMG1.Height, qrWidthPX, qrWidthPX));
+                    // The QR code is drawn as a square directly under the first text block.
+                    // The last block starts qrWidthPX lower, so the sizes must match.
+                    gfx.DrawImage((Image)receipt2, new Rectangle(0, receiptIMG1.Height, qrWidthPX, qrWidthPX));
 
-                        gfx.DrawImage(receiptIMG3, new Point(0, receiptIMG1.Height + qrWidthPX));
-                    }
+                    gfx.DrawImage(receiptIMG3, new Point(0, receiptIMG1.Height + qrWidthPX));
                 };
 
                 p.PrinterSettings.PrinterName = SettingsS.Ins.printerName;
