@@ -22,7 +22,7 @@ namespace PRITAVEL
             int paddingKsef = 0;
             if (!IsFiskalniRacun(req))
             {
-                ksefPotpis = TextToImage("   OVO NIJE\r\nFISKALNI RACUN", new Font(pfc.Families[0], 15));
+                ksefPotpis = TextToImage("   OVO NIJE\r\nFISKALNI RACUN", new Font(fontFamily, 15));
                 // Overlaps the notice by 25 pixels with what follows, so only its height beyond 25
                 // pushes the later sections down.
                 paddingKsef = ksefPotpis.Height - 25;
@@ -85,7 +85,7 @@ namespace PRITAVEL
                 PrintDocument p = new PrintDocument();
                 float fSize = SettingsS.Ins.printerFontSize;
 
-                Bitmap textImg = TextToImage(text, new Font(pfc.Families[0], fSize));
+                Bitmap textImg = TextToImage(text, new Font(fontFamily, fSize));
                 p.PrintPage += delegate (object sender, PrintPageEventArgs e)
                 {
                     e.Graphics.DrawImage(textImg, 0, 0, textImg.Width, textImg.Height);

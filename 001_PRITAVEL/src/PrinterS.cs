@@ -101,13 +101,15 @@ namespace PRITAVEL
                     // The page's Graphics belongs to the print controller, which ends the page with
                     // it: disposing it here crashes Mono's printing.
                     Graphics gfx = e1.Graphics;
-                    gfx.DrawImage(receiptIMG1, new Point(1, 0));
+                    {
+                        gfx.DrawImage(receiptIMG1, new Point(1, 0));
 
-                    // The QR code is drawn as a square directly under the first text block.
-                    // The last block starts qrWidthPX lower, so the sizes must match.
-                    gfx.DrawImage((Image)receipt2, new Rectangle(0, receiptIMG1.Height, qrWidthPX, qrWidthPX));
+                        // The QR code is drawn as a square directly under the first text block.
+                        // The last block starts qrWidthPX lower, so the sizes must match.
+                        gfx.DrawImage((Image)receipt2, new Rectangle(0, receiptIMG1.Height, qrWidthPX, qrWidthPX));
 
-                    gfx.DrawImage(receiptIMG3, new Point(0, receiptIMG1.Height + qrWidthPX));
+                        gfx.DrawImage(receiptIMG3, new Point(0, receiptIMG1.Height + qrWidthPX));
+                    }
                 };
 
                 p.PrinterSettings.PrinterName = SettingsS.Ins.printerName;
