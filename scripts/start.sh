@@ -10,7 +10,7 @@ trap 'kill $ESIR_STARTED_PIDS 2>/dev/null' EXIT
 mkdir -p staged bin/data
 mono bin/stubs/FiscalApi.exe --role lpfr --port 7555 --pin 1234 & ESIR_STARTED_PIDS="$ESIR_STARTED_PIDS $!"
 mono bin/stubs/FiscalApi.exe --role vsdc --port 7556 & ESIR_STARTED_PIDS="$ESIR_STARTED_PIDS $!"
-mono bin/stubs/LicenceServer.exe --port 4545 --staged "$ROOT/staged" --data "$ROOT/staged" & ESIR_STARTED_PIDS="$ESIR_STARTED_PIDS $!"
+mono bin/stubs/LicenceServer.exe --port 4545 --staged "$ROOT/staged" & ESIR_STARTED_PIDS="$ESIR_STARTED_PIDS $!"
 # A new settings file points the ESIR at this machine's stand-ins.
 [ -f bin/data/settings.json ] || cat > bin/data/settings.json <<'JSON'
 {"lpfrIP":"http://127.0.0.1:7555/api/v3","esirAPIPort":"9000","serverLink":"http://localhost:4545"}
