@@ -39,9 +39,11 @@ namespace ESIR.Tests
                 Directory.CreateDirectory(Path.Combine(Dir, "data"));
                 File.WriteAllText(Path.Combine(Dir, "data", "settings.json"), "{\"lpfrIP\":\"" + LpfrUrl + "\",\"serverLink\":\"http://localhost:" + LicencePort +
                     "\",\"esirAPIPort\":\"" + ApiPort + "\",\"printerName\":\"PDF\"}");
-                started.Add(Hosts.Mono(Path.Combine(Dir, "BRIRIRIO-ESIR.exe"), "", Dir));
+                Process esir = Hosts.Mono(Path.Combine(Dir, "BRIRIRIO-ESIR.exe"), "", Dir);
+                started.Add(esir);
                 // The API starts before the database and the LPFR client; the status needs both.
-                WaitFor(() => Get("/esir/status/").Status == 200, "the ESIR API");
+                Assert.True(WaitFor(() => Get("/esir/status/").Status == 200),
+                    "the ESIR API did not answer" + (esir.HasExited ? "; the ESIR ended with " + esir.ExitCode : ""));
             }
             catch (Exception)
             {
@@ -69,11 +71,11 @@ namespace ESIR.Tests
             try { Directory.Delete(Dir, true); } catch (Exception) { }
         }
 
-        public static void WaitFor(Func<bool> ready, string what, int seconds = 90)
+        public static bool WaitFor(Func<bool> ready, int seconds = 90)
         {
             for (DateTime end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; Thread.Sleep(250))
-                try { if (ready()) return; } catch (Exception) { }
-            throw new TimeoutException(what + " did not answer in " + seconds + " s");
+                try { if (ready()) return true; } catch (Exception) { }
+            return false;
         }
 
         // bin/data (a start.sh run's settings and database) stays behind.
