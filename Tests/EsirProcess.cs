@@ -24,6 +24,7 @@ namespace ESIR.Tests
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "esir-" + Guid.NewGuid().ToString("N"));
         public readonly int ApiPort = Hosts.FreePort();
         public int LpfrPort, LicencePort;
+        public Process Esir;
         public string LpfrUrl => "http://127.0.0.1:" + LpfrPort + "/api/v3";
 
         readonly List<Process> started = new List<Process>();
@@ -39,7 +40,7 @@ namespace ESIR.Tests
                 Directory.CreateDirectory(Path.Combine(Dir, "data"));
                 File.WriteAllText(Path.Combine(Dir, "data", "settings.json"), "{\"lpfrIP\":\"" + LpfrUrl + "\",\"serverLink\":\"http://localhost:" + LicencePort +
                     "\",\"esirAPIPort\":\"" + ApiPort + "\",\"printerName\":\"PDF\"}");
-                Process esir = Hosts.Mono(Path.Combine(Dir, "BRIRIRIO-ESIR.exe"), "", Dir);
+                Process esir = Esir = Hosts.Mono(Path.Combine(Dir, "BRIRIRIO-ESIR.exe"), "", Dir);
                 started.Add(esir);
                 // The API starts before the database and the LPFR client; the status needs both.
                 Assert.True(WaitFor(() => Get("/esir/status/").Status == 200),

@@ -57,6 +57,15 @@ namespace ESIR.Tests
             return Mono(Path.Combine(Bin, "stubs", name + ".exe"), $"--port {port} {args}", Path.GetTempPath(), "listening on " + port);
         }
 
+        /// <summary>A client certificate for the VSDC settings, made by stubs/FiscalApi/make-cert.sh; returns its path.</summary>
+        public static string MakeCertificate(string dir, string name, string password)
+        {
+            var make = Process.Start(new ProcessStartInfo("sh", $"\"{Path.Combine(RepoRoot, "stubs", "FiscalApi", "make-cert.sh")}\" \"{dir}\" {name} {password}") { UseShellExecute = false });
+            make.WaitForExit();
+            Assert.Equal(0, make.ExitCode);
+            return Path.Combine(dir, name);
+        }
+
         public static void Stop(params Process[] processes)
         {
             foreach (var p in processes)

@@ -4,11 +4,13 @@
 using System;
 using System.Data.SQLite;
 using System.Diagnostics;
+using System.IO;
 using System.Net.Http;
 using System.Text;
 using PRITAVEL;
 using PRITAVEL.Data;
 using PRITAVEL.Singletons;
+using PRITAVEL.VPFR;
 using Xunit;
 
 namespace ESIR.Tests
@@ -93,6 +95,30 @@ namespace ESIR.Tests
             };
             Assert.Equal("", RestS.Ins.GetInvoiceRequestRAW(request, out var artikli));
             Assert.Empty(artikli);
+        }
+
+        [Fact]
+        public void Invoice_SignedByVsdc_IsStored()
+        {
+            Process vsdc = Hosts.StandIn("FiscalApi", "--role vsdc", out int port);
+            try
+            {
+                Hosts.MakeCertificate(Path.Combine(FileS.GetAppBaseDir(), "data", "pfx"), "vsdc.pfx", "tajna");
+                // SetVSDCSettings shows the VPFR state on the main window.
+                Ui.Run(() => Assert.NotEqual(IntPtr.Zero, new MainForm().Handle));
+                Assert.True(VSDCApiClientS.Instance.SetVSDCSettings(new VSDCConfig { pfxName = "vsdc.pfx", pfxPassword = "tajna", PAC = "PAC123", vsdcUrl = "http://127.0.0.1:" + port + "/api/v3" }));
+                string requestId = "vsdc-" + Guid.NewGuid().ToString("N");
+                string invoice = "{\"invoiceType\":\"Normal\",\"transactionType\":\"Sale\",\"cashier\":\"Laza\",\"items\":[{\"name\":\"Mleko\",\"quantity\":1,\"unitPrice\":110," +
+                    "\"labels\":[\"Е\"],\"totalAmount\":110}],\"payment\":[{\"amount\":110,\"paymentType\":2}]}";
+
+                Assert.True(ProcessInvoiceS.Ins.ProcessInvoice(invoice, requestId, true, 0, 0, 0, "", 0, 0, null, out string reply), reply);
+                Assert.Contains("signature", reply);
+                Assert.Equal("Laza 110", db.Execute("select kasir || ' ' || cast(uplata_kartica as int) from racun_z where request_id = @id", requestId));
+            }
+            finally
+            {
+                Hosts.Stop(vsdc);
+            }
         }
     }
 }

@@ -1,5 +1,6 @@
 // The ESIR HTTP API through HTTP to the running program (EsirProcess).
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Net.Http;
 using Xunit;
@@ -101,6 +102,27 @@ namespace ESIR.Tests
             var r = esir.Post("/esir/racun/", "{\"invoiceType\":\"Normal\",\"transactionType\":\"Sale\"}");
             Assert.Equal(403, r.Status);
             Assert.Contains("\"r_code\":403", r.Body);
+        }
+
+        [Fact]
+        public void VpfrSettings_WithAnOpensslCertificate_ReachVsdc_WrongPasswordRefused()
+        {
+            Process vsdc = Hosts.StandIn("FiscalApi", "--role vsdc", out int port);
+            string dir = Path.Combine(esir.Dir, "cert");
+            try
+            {
+                var pfx = new ByteArrayContent(File.ReadAllBytes(Hosts.MakeCertificate(dir, "vsdc.pfx", "tajna")));
+                Assert.Equal((200, "OK"), esir.Call("POST", "/vpfr/v1/setpfxfile/?name=vsdc.pfx", pfx));
+                string settings = "{\"pfxName\":\"vsdc.pfx\",\"PAC\":\"PAC123\",\"vsdcUrl\":\"http://127.0.0.1:" + port + "/api/v3\",\"pfxPassword\":";
+                Assert.Equal(400, esir.Post("/vpfr/v1/settings/", settings + "\"pogresna\"}").Status);
+                Assert.Equal((200, "OK"), esir.Post("/vpfr/v1/settings/", settings + "\"tajna\"}"));
+                Assert.Contains("VSDC stand-in", esir.Get("/vpfr/v1/status/").Body);
+                Assert.Equal(403, esir.Post("/vpfr/v1/invoices/", "{}").Status);
+            }
+            finally
+            {
+                Hosts.Stop(vsdc);
+            }
         }
     }
 }
