@@ -100,9 +100,11 @@ namespace ESIR.Tests
         [Fact]
         public void Invoice_SignedByVsdc_IsStored()
         {
+            // Both stand-ins count receipts from 1, and racun_z is keyed by that counter.
             Process vsdc = Hosts.StandIn("FiscalApi", "--role vsdc", out int port);
             try
             {
+                db.Execute("delete from racun_s; delete from racun_z;");
                 Hosts.MakeCertificate(Path.Combine(FileS.GetAppBaseDir(), "data", "pfx"), "vsdc.pfx", "tajna");
                 // SetVSDCSettings shows the VPFR state on the main window.
                 Ui.Run(() => Assert.NotEqual(IntPtr.Zero, new MainForm().Handle));
@@ -118,6 +120,7 @@ namespace ESIR.Tests
             finally
             {
                 Hosts.Stop(vsdc);
+                db.Execute("delete from racun_s; delete from racun_z;");
             }
         }
     }
