@@ -8,7 +8,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Net.Http;
 using System.Text;
-using System.Threading;
 using Xunit;
 
 namespace ESIR.Tests
@@ -43,7 +42,7 @@ namespace ESIR.Tests
                 Process esir = Esir = Hosts.Mono(Path.Combine(Dir, "BRIRIRIO-ESIR.exe"), "", Dir);
                 started.Add(esir);
                 // The API starts before the database and the LPFR client; the status needs both.
-                Assert.True(WaitFor(() => Get("/esir/status/").Status == 200),
+                Assert.True(Hosts.WaitFor(() => Get("/esir/status/").Status == 200),
                     "the ESIR API did not answer" + (esir.HasExited ? "; the ESIR ended with " + esir.ExitCode : ""));
             }
             catch (Exception)
@@ -70,13 +69,6 @@ namespace ESIR.Tests
                 if (int.TryParse(Path.GetFileName(proc), out int pid) && ReadOrEmpty(proc + "/cmdline").Contains(Dir))
                     try { Hosts.Stop(Process.GetProcessById(pid)); } catch (Exception) { }
             try { Directory.Delete(Dir, true); } catch (Exception) { }
-        }
-
-        public static bool WaitFor(Func<bool> ready, int seconds = 90)
-        {
-            for (DateTime end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; Thread.Sleep(250))
-                try { if (ready()) return true; } catch (Exception) { }
-            return false;
         }
 
         // bin/data (a start.sh run's settings and database) stays behind.

@@ -66,6 +66,14 @@ namespace ESIR.Tests
             return Path.Combine(dir, name);
         }
 
+        /// <summary>Polls ready until it holds (a throw counts as not yet) or seconds pass.</summary>
+        public static bool WaitFor(Func<bool> ready, int seconds = 90)
+        {
+            for (DateTime end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; Thread.Sleep(250))
+                try { if (ready()) return true; } catch (Exception) { }
+            return false;
+        }
+
         public static void Stop(params Process[] processes)
         {
             foreach (var p in processes)

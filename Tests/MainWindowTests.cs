@@ -27,7 +27,7 @@ namespace ESIR.Tests
         public void MainWindowOpens_LoadingDialogCloses_NoSelfRestart()
         {
             // The loading dialog has the same title but is 212 wide; the main window is wider.
-            Assert.True(EsirProcess.WaitFor(() => Windows("BRIRIRIO-ESIR") is var w && w.Length == 1 && int.Parse(w[0].Split('x')[0]) > 400, 60),
+            Assert.True(Hosts.WaitFor(() => Windows("BRIRIRIO-ESIR") is var w && w.Length == 1 && int.Parse(w[0].Split('x')[0]) > 400, 60),
                 "windows: " + string.Join(", ", Windows("BRIRIRIO-ESIR")));
             Assert.False(esir.Esir.HasExited);
         }

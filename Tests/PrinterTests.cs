@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using PRITAVEL;
 using Xunit;
 
@@ -18,13 +17,7 @@ namespace ESIR.Tests
         internal static void AssertNewPdf(DateTime since)
         {
             string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF");
-            for (int i = 0; i < 120; i++)
-            {
-                if (Directory.Exists(dir) && Directory.GetFiles(dir, "*.pdf").Any(f => File.GetLastWriteTimeUtc(f) >= since))
-                    return;
-                Thread.Sleep(500);
-            }
-            Assert.Fail("no new PDF in " + dir);
+            Assert.True(Hosts.WaitFor(() => Directory.GetFiles(dir, "*.pdf").Any(f => File.GetLastWriteTimeUtc(f) >= since), 60), "no new PDF in " + dir);
         }
 
         [Fact]

@@ -20,7 +20,7 @@ namespace ESIR.Tests
             WorkersS.Ins.Init();
             try
             {
-                Assert.True(EsirProcess.WaitFor(() => !File.Exists(old), 10));
+                Assert.True(Hosts.WaitFor(() => !File.Exists(old), 10));
                 Assert.True(File.Exists(fresh));
             }
             finally

@@ -86,11 +86,13 @@ namespace PRITAVEL
         }
 
         /// <summary>
-        /// Only normal and advance invoices, by name or code, are fiscal receipts.
+        /// Only normal and advance invoices are fiscal receipts.
         /// </summary>
         internal bool IsFiskalniRacun(dynamic req)
         {
-            string invoiceType = req.invoiceType.ToString().ToLower();
+            var invoiceType = req.invoiceType.ToString().ToLower();
+            // Invoice type may arrive as a numeric code or a name, so both forms of normal and
+            // advance are accepted; ToLower makes the name match case-insensitive.
             return invoiceType.Equals("0") || invoiceType.Equals("4") || invoiceType.Equals("normal") || invoiceType.Equals("advance");
         }
 

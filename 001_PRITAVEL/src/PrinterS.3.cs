@@ -13,12 +13,9 @@ namespace PRITAVEL
     {
         private string GetJurnal_KrajFiskalnogRacunaLinija(dynamic req)
         {
-            var invoiceType = req.invoiceType.ToString().ToLower();
             // transactionType is read but never used to pick the closing line.
             var transactionType = req.transactionType.ToString().ToLower();
-            // Invoice type may arrive as a numeric code or a name, so both forms of normal and
-            // advance are accepted; ToLower makes the name match case-insensitive.
-            if (invoiceType.Equals("0") || invoiceType.Equals("4") || invoiceType.Equals("normal") || invoiceType.Equals("advance"))
+            if (IsFiskalniRacun(req))
             {
                 return FillToEnd("КРАЈ ФИСКАЛНОГ РАЧУНА", '=');
             }

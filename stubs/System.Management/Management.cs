@@ -46,7 +46,6 @@ namespace System.Management
             this.items = items;
         }
 
-        public int Count => items.Count;
         public IEnumerator<ManagementObject> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => items.GetEnumerator();
     }
