@@ -56,7 +56,7 @@ namespace PRITAVEL
             System.Net.ServicePointManager.Expect100Continue = true;
             System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls13 | System.Net.SecurityProtocolType.Tls12 | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls;
             System.Net.ServicePointManager.ServerCertificateValidationCallback +=
-                (sender, certificate, chain, sslPolicyErrors) => true;
+                (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
 
             System.Net.ServicePointManager.DefaultConnectionLimit = 9999;
 
@@ -64,13 +64,11 @@ namespace PRITAVEL
             {
                 ClientCertificateOptions = System.Net.Http.ClientCertificateOption.Manual,
                 SslProtocols = System.Security.Authentication.SslProtocols.Tls12,
-                ServerCertificateCustomValidationCallback =
-                        System.Net.Http.HttpClientHandler.DangerousAcceptAnyServerCertificateValidator
             };
 
             handler.ServerCertificateCustomValidationCallback = (httpRequestMessage, cert, cetChain, policyErrors) =>
             {
-                return true;
+                return policyErrors == System.Net.Security.SslPolicyErrors.None;
             };
 
             client = new System.Net.Http.HttpClient(handler);

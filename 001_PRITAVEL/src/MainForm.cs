@@ -66,8 +66,8 @@ namespace PRITAVEL
         }
 
         /// <summary>
-        /// Startup runs LPFR checks on a worker while the loading dialog is shown modally; the
-        /// worker closes the dialog through HideLoadingDialog, which lets ShowDialog return and
+        /// Startup runs SystemS.Init on a worker while the loading dialog is shown modally, and the
+        /// LPFR checks on the UI thread through Invoke; the worker closes the dialog through HideLoadingDialog, which lets ShowDialog return and
         /// Join complete.
         /// </summary>
         private void Form1_Shown(object sender, EventArgs e)
@@ -78,13 +78,17 @@ namespace PRITAVEL
                 // SystemS.Init reads the settings, after Form1_Load filled the box from the defaults.
                 Invoke(new MethodInvoker(() => lpfr_ip_textbox.Text = SettingsS.Ins.lpfrIP));
 
-                // With no saved IP the LPFR is not contacted at startup.
+                // With no saved IP the LPFR is not contacted at startup. The checks read and write
+                // controls, so they run on the UI thread.
                 if(SettingsS.Ins.lpfrIP.Length != 0)
                 {
-                    if (PingLpfr(false))
+                    Invoke(new MethodInvoker(() =>
                     {
-                        CheckForLPFRPinStatus();
-                    }
+                        if (PingLpfr(false))
+                        {
+                            CheckForLPFRPinStatus();
+                        }
+                    }));
                 }
 
                 HideLoadingDialog();

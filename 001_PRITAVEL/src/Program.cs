@@ -120,7 +120,7 @@ namespace PRITAVEL
             try
             {
                 // Exceptions escaping the message loop land here; SelfRestart exits the process,
-                // so Main never returns normally after a crash.
+                // unless the restart limit is reached.
                 Application.Run(form);
             }
             catch (Exception e)
@@ -133,6 +133,9 @@ namespace PRITAVEL
                 LoggerS.LogError("GLOBAL EXCEPTION CAUGHT1 native");
                 SelfRestart();
             }
+            // Reached when no restart followed: the stay-awake thread and the services' threads
+            // would keep the process alive, so it quits as the tray's "Izlaz" does.
+            SystemS.Ins.Quit();
         }
         private static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
@@ -152,7 +155,7 @@ namespace PRITAVEL
         public static void SelfRestart()
         {
             // After five relaunches, with restartCount_5 on the command line, no further restart
-            // happens and the failing process is left to end on its own.
+            // happens and the failing process is left to end on its own (Main then quits).
             if (selfStartCount >= 5)
             {
                 return;

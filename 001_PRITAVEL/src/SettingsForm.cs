@@ -121,7 +121,8 @@ namespace PRITAVEL
             // Not a copy: this is the shared settings instance, so every assignment below changes
             // live settings even if a later step fails.
             SettingsS copy = SettingsS.Ins;
-            copy.printerName = printer_combo.SelectedItem.ToString();
+            // With no printer picked (the saved one is not installed) the name stays empty.
+            copy.printerName = printer_combo.SelectedItem?.ToString() ?? "";
             copy.printerFontSize = size;
             // The combo is a DropDownList with index 0 always set in Load, so SelectedItem is
             // non-null here. The item is an int, parsed back through its string form.

@@ -173,9 +173,12 @@ namespace PRITAVEL
             }
             else
             {
-                // zatvoriti registry kljuc
-                key.Close();
+                // Turning the option off removes the Run entry and its script.
+                key.DeleteValue("briririo-esir_startup.vbs", false);
+                File.Delete(AppBaseDir + "\\briririo-esir_startup.vbs");
             }
+            // zatvoriti registry kljuc
+            key.Close();
         }
 
         public void SaveSettings()

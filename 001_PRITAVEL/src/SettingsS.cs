@@ -60,7 +60,8 @@ namespace PRITAVEL
                 // overwrite settings.json; only settings_backup.json keeps the old content.
                 try
                 {
-                     instance = JsonConvert.DeserializeObject<SettingsS>(System.Text.Encoding.UTF8.GetString(File.ReadAllBytes("settings.json")));
+                     // An empty file deserializes to null and falls back to defaults as well.
+                     instance = JsonConvert.DeserializeObject<SettingsS>(System.Text.Encoding.UTF8.GetString(File.ReadAllBytes("settings.json"))) ?? new SettingsS();
                 }
                 catch (Exception)
                 {

@@ -40,6 +40,7 @@ namespace PRITAVEL.Singletons
                 sqlite_cmd_items.Parameters.AddWithValue("@izlaz_p", float.Parse(pos_request.items[i].totalAmount.ToString()));
                 sqlite_cmd_items.Parameters.AddWithValue("@prod_cena_p", float.Parse(pos_request.items[i].unitPrice.ToString()));
                 sqlite_cmd_items.ExecuteNonQuery();
+                sqlite_cmd_items.Dispose();
             }
         }
     }

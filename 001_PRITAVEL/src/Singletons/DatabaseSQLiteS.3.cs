@@ -82,11 +82,12 @@ namespace PRITAVEL.Singletons
 
         public bool SELECT_KASIR(string ime, string pwd)
         {
-            SQLiteCommand selectCmd =
+            using SQLiteCommand selectCmd =
             new SQLiteCommand(@"SELECT * from kasir k where k.ime = @ime and k.password = @password;", sqlite_conn);
             selectCmd.Parameters.AddWithValue("@ime", ime);
             selectCmd.Parameters.AddWithValue("@password", pwd);
-            SQLiteDataReader reader = selectCmd.ExecuteReader();
+            // The reader and command are released on both return paths.
+            using SQLiteDataReader reader = selectCmd.ExecuteReader();
             if (reader.Read())
             {
                 currentCahsier = reader.GetString(1);
@@ -144,7 +145,6 @@ namespace PRITAVEL.Singletons
 
         public Artikl? SELECT_Artikl(string? sifraRobe, string? nazivRobe, string? gtin)
         {
-            SQLiteCommand selectCmd;
             string query = @$"SELECT * from artikli a where ";
             if (sifraRobe != null)
             {
@@ -167,7 +167,7 @@ namespace PRITAVEL.Singletons
                 query += $"a.gtin = @gtin ";
             }
             query += ";";
-            selectCmd = new SQLiteCommand(query, sqlite_conn);
+            using SQLiteCommand selectCmd = new SQLiteCommand(query, sqlite_conn);
             if (sifraRobe != null)
             {
                 selectCmd.Parameters.AddWithValue("@sifra_robe", sifraRobe);
@@ -180,7 +180,8 @@ namespace PRITAVEL.Singletons
             {
                 selectCmd.Parameters.AddWithValue("@gtin", gtin);
             }
-            SQLiteDataReader reader = selectCmd.ExecuteReader();
+            // Released before INSERT_Artikl writes, on both return paths.
+            using SQLiteDataReader reader = selectCmd.ExecuteReader();
             if (reader.Read())
             {
                 return new Artikl
@@ -196,9 +197,9 @@ namespace PRITAVEL.Singletons
         }
         public List<Artikl> SELECT_ALL_Artikl()
         {
-            SQLiteCommand selectCmd =
+            using SQLiteCommand selectCmd =
             new SQLiteCommand(@$"SELECT * from artikli;", sqlite_conn);
-            SQLiteDataReader reader = selectCmd.ExecuteReader();
+            using SQLiteDataReader reader = selectCmd.ExecuteReader();
             List<Artikl> list = new List<Artikl>();
             Artikl a;
             while (reader.Read())
@@ -207,6 +208,7 @@ namespace PRITAVEL.Singletons
                 a.gtin = reader.GetString(1);
                 a.sifra_robe = reader.GetString(2);
                 a.naziv_robe = reader.GetString(3);
+                a.jed_mere = reader.GetString(4);
                 a.prod_cena = reader.GetFloat(8);
                 list.Add(a);
             }

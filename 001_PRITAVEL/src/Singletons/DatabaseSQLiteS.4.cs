@@ -18,19 +18,20 @@ namespace PRITAVEL.Singletons
         public String GetPresekStanjaDnevniIzvestajForPrint(String forDay)
         {
             bool now = false;
-            // An empty forDay switches to cut-off mode, taking the date part of poslednjiPresek as
-            // the lower bound and the cut-off headings below.
+            // An empty forDay switches to cut-off mode, taking the time of poslednjiPresek as the
+            // lower bound and the cut-off headings below.
             if(forDay.Length == 0)
             {
-                forDay = poslednjiPresek.ToString("yyyy-MM-dd");
+                forDay = poslednjiPresek.ToString("yyyy-MM-dd HH:mm:ss");
                 now = true;
             }
             SQLiteDataReader sqlite_reader;
             StringBuilder sb = new StringBuilder();
             // Only NORMAL and ADVANCE receipts are counted. The date filter is a string comparison
-            // on pfr_datum, so "2024-01-05" matches any later timestamp text, not just that day.
-            SQLiteCommand racuniCmd = new SQLiteCommand("SELECT pfr_vrsta_racuna, pfr_vrsta_transakcije, kasir, porez_tarifa_1, porez_stopa_1, porez_iznos_1, porez_tarifa_2, porez_stopa_2, porez_iznos_2, porez_tarifa_3, porez_stopa_3, porez_iznos_3, uplata_kes, uplata_cek, uplata_kartica, uplata_virman, uplata_vaucer, uplata_mobilni_novac, uplata_ostalo, avans_uplata, avans_porez from racun_z r where (pfr_vrsta_racuna = 'NORMAL' or pfr_vrsta_racuna = 'ADVANCE') and r.pfr_datum > @forDay", sqlite_conn);
+            // on pfr_datum: after the cut-off time, or within the day forDay.
+            SQLiteCommand racuniCmd = new SQLiteCommand("SELECT pfr_vrsta_racuna, pfr_vrsta_transakcije, kasir, porez_tarifa_1, porez_stopa_1, porez_iznos_1, porez_tarifa_2, porez_stopa_2, porez_iznos_2, porez_tarifa_3, porez_stopa_3, porez_iznos_3, uplata_kes, uplata_cek, uplata_kartica, uplata_virman, uplata_vaucer, uplata_mobilni_novac, uplata_ostalo, avans_uplata, avans_porez from racun_z r where (pfr_vrsta_racuna = 'NORMAL' or pfr_vrsta_racuna = 'ADVANCE') and r.pfr_datum > @forDay and r.pfr_datum like @dan", sqlite_conn);
             racuniCmd.Parameters.AddWithValue("@forDay", forDay);
+            racuniCmd.Parameters.AddWithValue("@dan", now ? "%" : forDay + "%");
             sqlite_reader = racuniCmd.ExecuteReader();
             float ukupno = 0f;
             float ukupanPorez = 0f;
@@ -84,15 +85,14 @@ namespace PRITAVEL.Singletons
                 {
                     if (promet_po_kasirima[br].ime.Equals(kasir))
                     {
-                        // Cashier turnover adds the tax on top of the payments. For example,
-                        // payments 120 with tax 20 add 140 for that cashier.
-                        promet_po_kasirima[br].promet += uk + porezRacuna;
+                        // Cashier turnover is the payments, which already include the tax.
+                        promet_po_kasirima[br].promet += uk;
                         break;
                     }
                     br++;
                 }
                 if (br >= promet_po_kasirima.Count)
-                   promet_po_kasirima.Add(new Kasir(kasir, uk + porezRacuna));
+                   promet_po_kasirima.Add(new Kasir(kasir, uk));
                 // Rates with the same tariff label are merged. The first occurrence fixes the rate
                 // shown, and later amounts are only added to promet.
                 if (t1.Length > 0)
@@ -125,15 +125,17 @@ namespace PRITAVEL.Singletons
             // Overall payment total, used for the payment-type section and for the sanity check
             // below.
             ukupno = gotovina + cek + platnaKartica + virman + vaucer + mobilniNovac + ostalo;
-            // This query has no date or receipt-type condition, because like '%' matches every
-            // non-null pfr_datum. So ukupnoBezPoreza sums izlaz over all stored receipts that have
-            // a header row.
-            sqlite_reader = new SQLiteCommand("select s.izlaz from racun_s s\r\n                inner join racun_z z on s.pfr_broj_racuna = z.pfr_broj_racuna\r\n                where z.pfr_datum like '%'; ", sqlite_conn).ExecuteReader();
+            sqlite_reader.Close();
+            // The items' izlaz (with tax) of the same receipts, by the same conditions.
+            racuniCmd.CommandText = "select s.izlaz from racun_s s\r\n                inner join racun_z r on s.pfr_broj_racuna = r.pfr_broj_racuna\r\n                where (r.pfr_vrsta_racuna = 'NORMAL' or r.pfr_vrsta_racuna = 'ADVANCE') and r.pfr_datum > @forDay and r.pfr_datum like @dan; ";
+            sqlite_reader = racuniCmd.ExecuteReader();
             float ukupnoBezPoreza = 0f;
             while (sqlite_reader.Read())
             {
                 ukupnoBezPoreza += sqlite_reader.GetFloat(0);
             }
+            sqlite_reader.Close();
+            racuniCmd.Dispose();
             // Written as a negated >= so that a NaN difference also returns "ERROR".
             if (!(ukupno - ukupnoBezPoreza >= 0f))
                 return "ERROR";
@@ -141,18 +143,17 @@ namespace PRITAVEL.Singletons
                 sb.AppendLine("==============PRESEK STANJA=============");
             else
                 sb.AppendLine("=============DNEVNI IZVESTAJ============");
-            // The "hh" format gives a 12-hour clock with no AM/PM marker.
-            sb.AppendLine(FR("Vreme izvestaja:", DateTime.Now.ToString("dd.MM.yyyy hh:mm:ss"), 40));
+            sb.AppendLine(FR("Vreme izvestaja:", DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss"), 40));
             if (now)
-                sb.AppendLine(FR("Vreme preseka: ", poslednjiPresek.ToString("dd.MM.yyyy hh:mm:ss"), 40));
+                sb.AppendLine(FR("Vreme preseka: ", poslednjiPresek.ToString("dd.MM.yyyy HH:mm:ss"), 40));
             else
                 sb.AppendLine(FR("Za dan: ", DateTime.Parse(forDay).ToString("dd.MM.yyyy"), 40));
             sb.AppendLine("========================================");
-            // Headline turnover is the tax plus ukupnoBezPoreza, not the payment total. These two
-            // figures can differ from the totals in the cashier and payment sections.
-            sb.AppendLine(FR("Ukupan promet: ", FF(ukupanPorez + ukupnoBezPoreza), 40));
+            // Headline turnover is the items' izlaz, which includes the tax, not the payment
+            // total; the turnover without tax takes the tax off.
+            sb.AppendLine(FR("Ukupan promet: ", FF(ukupnoBezPoreza), 40));
             sb.AppendLine(FR("Ukupan porez: ", FF(ukupanPorez), 40));
-            sb.AppendLine(FR("Uk. promet bez poreza: ", FF(ukupnoBezPoreza), 40));
+            sb.AppendLine(FR("Uk. promet bez poreza: ", FF(ukupnoBezPoreza - ukupanPorez), 40));
             if (now)
                 sb.AppendLine("Stanje blagajne: ");
             sb.AppendLine("");
@@ -184,9 +185,8 @@ namespace PRITAVEL.Singletons
                 br2++;
             }
             sb.AppendLine("----------------------------------------");
-            // Matches the sum of the cashier rows above, since each row also added that receipt's
-            // tax.
-            sb.AppendLine(FR("Ukupno: ", FF(ukupanPorez + ukupno), 40));
+            // Matches the sum of the cashier rows above: the payments.
+            sb.AppendLine(FR("Ukupno: ", FF(ukupno), 40));
             sb.AppendLine("========================================");
             sb.AppendLine("");
             sb.AppendLine("=======PROMET PO VRSTAMA PLACANJA=======");
@@ -241,7 +241,7 @@ namespace PRITAVEL.Singletons
             sqlite_reader = new SQLiteCommand("select ime from kasir;", sqlite_conn).ExecuteReader();
             StringBuilder sb = new StringBuilder();
             sb.AppendLine("==========IZVESTAJ PO KASIRIMA==========");
-            sb.AppendLine(FR("Vreme izvestaja:", DateTime.Now.ToString("dd.MM.yyyy hh:mm:ss"), 40));
+            sb.AppendLine(FR("Vreme izvestaja:", DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss"), 40));
             sb.AppendLine(FR("Za dan: ", DateTime.Parse(forDay).ToString("dd.MM.yyyy"), 40));
             sb.AppendLine("========================================");
             sb.AppendLine("KASIR                             PROMET");
@@ -250,6 +250,7 @@ namespace PRITAVEL.Singletons
             {
                 kasiri.Add(sqlite_reader.GetString(0));
             }
+            sqlite_reader.Close();
             float ukupno = 0f;
             int br = 0;
             while(br < kasiri.Count)
@@ -277,10 +278,12 @@ namespace PRITAVEL.Singletons
                     porez += sqlite_reader.GetFloat(8);
                     porez += sqlite_reader.GetFloat(9);
                 }
-                // Each row is payments plus tax, the same basis as the cashier section of the
-                // daily report.
-                sb.AppendLine(FR(kasiri[br], FF(porez + uplata), 40));
-                ukupno += uplata + porez;
+                sqlite_reader.Close();
+                cmd.Dispose();
+                // Each row is the payments, which include the tax, the same basis as the cashier
+                // section of the daily report.
+                sb.AppendLine(FR(kasiri[br], FF(uplata), 40));
+                ukupno += uplata;
                 br++;
             }
             sb.AppendLine("----------------------------------------");

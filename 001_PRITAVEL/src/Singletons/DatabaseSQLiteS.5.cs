@@ -3,6 +3,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
+using System.Globalization;
 using System.Text;
 
 namespace PRITAVEL.Singletons
@@ -32,6 +33,8 @@ namespace PRITAVEL.Singletons
                 artikli.Add(sqlResult.GetString(0));
                 cene.Add(sqlResult.GetFloat(1));
             }
+            sqlResult.Close();
+            sqlite.Dispose();
 
             StringBuilder result = new StringBuilder();
 
@@ -40,7 +43,7 @@ namespace PRITAVEL.Singletons
             // DateTime.Parse uses the current culture, so forDay must be parseable both here and
             // as a prefix of pfr_datum in the LIKE match.
             result.AppendLine(FR("Za dan: ", DateTime.Parse(forDay).ToString("dd.MM.yyyy"), 40));
-            result.AppendLine(FR("Vreme izvestaja:", DateTime.Now.ToString("dd.MM.yyyy hh:mm:ss"), 40));
+            result.AppendLine(FR("Vreme izvestaja:", DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss"), 40));
 
             result.AppendLine("========================================");
             result.AppendLine("NAZIV         Kol.      Cena      PROMET");
@@ -50,14 +53,16 @@ namespace PRITAVEL.Singletons
 
             for (int t = 0; t < artikli.Count; t++)
             {
-                // Each DISTINCT (name, price, tariff, izlaz) row is re-queried without the date
-                // filter, so the per-item totals cover every day's receipts, not just forDay. The
-                // float values are concatenated into the SQL text, so matching depends on how they
-                // format under the current culture.
-                string ddd = "select s.poreska_tarifa, s.izlaz, s.prod_cena from racun_s s inner join racun_z z on z.pfr_broj_racuna = s.pfr_broj_racuna where(z.pfr_vrsta_racuna = 'NORMAL' or z.pfr_vrsta_racuna = 'ADVANCE') and naziv_robe = @naziv and prod_cena = " + cene[t] + " and poreska_tarifa = @tarifa and izlaz = " + izlazi[t] + ";";
+                // Each DISTINCT (name, price, tariff, izlaz) row is re-queried within the same day.
+                // The float values are bound as parameters, so they match the stored values exactly
+                // under any culture.
+                string ddd = "select s.poreska_tarifa, s.izlaz, s.prod_cena from racun_s s inner join racun_z z on z.pfr_broj_racuna = s.pfr_broj_racuna where(z.pfr_vrsta_racuna = 'NORMAL' or z.pfr_vrsta_racuna = 'ADVANCE') and naziv_robe = @naziv and prod_cena = @cena and poreska_tarifa = @tarifa and izlaz = @izlaz and z.pfr_datum like @dan;";
                 var sqlite2 = new SQLiteCommand(ddd, sqlite_conn);
                 sqlite2.Parameters.AddWithValue("@naziv", artikli[t]);
                 sqlite2.Parameters.AddWithValue("@tarifa", porezi[t]);
+                sqlite2.Parameters.AddWithValue("@cena", cene[t]);
+                sqlite2.Parameters.AddWithValue("@izlaz", izlazi[t]);
+                sqlite2.Parameters.AddWithValue("@dan", forDay + "%");
                 SQLiteDataReader sqlResult2 = sqlite2.ExecuteReader();
 
                 string restart = artikli[t] + "(";
@@ -89,6 +94,8 @@ namespace PRITAVEL.Singletons
                         // quantity. A zero price gives infinity or NaN here.
                         kolicinaUK += ki / ce;
                     }
+                    sqlResult2.Close();
+                    sqlite2.Dispose();
 
                     int uk = 0;
 
@@ -171,28 +178,31 @@ namespace PRITAVEL.Singletons
         {
             string sql = "";
 
-            // Both branches build the same SQL and the GetTip outputs are not used, so tipRacuna
-            // and tipTransakcije do not change this query.
+            // As in GetCSVOne, code 9 drops the transaction-type filter.
+            GetTip(tipRacuna, tipTransakcije, out string a, out string b);
             if (tipTransakcije == 9)
             {
                 // The missing second and third tax slots become '' and 0 through ifnull, which
                 // lets CSVZeroHelper skip them by the empty tariff.
-                sql = "SELECT s.izlaz, z.porez_tarifa_1, z.porez_iznos_1, z.porez_stopa_1, ifnull(z.porez_tarifa_2, ''), ifnull(z.porez_iznos_2, 0), ifnull(z.porez_stopa_2, 0), ifnull(z.porez_tarifa_3, ''), ifnull(z.porez_iznos_3, 0), ifnull(z.porez_stopa_3,0) FROM racun_z z INNER JOIN racun_s s on z.pfr_broj_racuna = s.pfr_broj_racuna WHERE z.pfr_vrsta_racuna = 'NORMAL' and z.pfr_vrsta_transakcije = 'SALE' and z.pfr_datum >= @odDatuma and z.pfr_datum <= @doDatuma;";
+                sql = "SELECT s.izlaz, z.porez_tarifa_1, z.porez_iznos_1, z.porez_stopa_1, ifnull(z.porez_tarifa_2, ''), ifnull(z.porez_iznos_2, 0), ifnull(z.porez_stopa_2, 0), ifnull(z.porez_tarifa_3, ''), ifnull(z.porez_iznos_3, 0), ifnull(z.porez_stopa_3,0), s.poreska_tarifa, z.pfr_broj_racuna FROM racun_z z INNER JOIN racun_s s on z.pfr_broj_racuna = s.pfr_broj_racuna WHERE z.pfr_vrsta_racuna = @vrstaRacuna and z.pfr_datum >= @odDatuma and z.pfr_datum <= @doDatuma;";
 
             }
             else
             {
-                GetTip(tipRacuna, tipTransakcije, out string a, out string b);
-                sql = "SELECT s.izlaz, z.porez_tarifa_1, z.porez_iznos_1, z.porez_stopa_1, ifnull(z.porez_tarifa_2, ''), ifnull(z.porez_iznos_2, 0), ifnull(z.porez_stopa_2, 0), ifnull(z.porez_tarifa_3, ''), ifnull(z.porez_iznos_3, 0), ifnull(z.porez_stopa_3,0) FROM racun_z z INNER JOIN racun_s s on z.pfr_broj_racuna = s.pfr_broj_racuna WHERE z.pfr_vrsta_racuna = 'NORMAL' and z.pfr_vrsta_transakcije = 'SALE' and z.pfr_datum >= @odDatuma and z.pfr_datum <= @doDatuma;";
+                sql = "SELECT s.izlaz, z.porez_tarifa_1, z.porez_iznos_1, z.porez_stopa_1, ifnull(z.porez_tarifa_2, ''), ifnull(z.porez_iznos_2, 0), ifnull(z.porez_stopa_2, 0), ifnull(z.porez_tarifa_3, ''), ifnull(z.porez_iznos_3, 0), ifnull(z.porez_stopa_3,0), s.poreska_tarifa, z.pfr_broj_racuna FROM racun_z z INNER JOIN racun_s s on z.pfr_broj_racuna = s.pfr_broj_racuna WHERE z.pfr_vrsta_racuna = @vrstaRacuna and z.pfr_vrsta_transakcije = @vrstaTransakcije and z.pfr_datum >= @odDatuma and z.pfr_datum <= @doDatuma;";
             }
 
             var cmd = new SQLiteCommand(sql, sqlite_conn);
+            cmd.Parameters.AddWithValue("@vrstaRacuna", a);
+            if (tipTransakcije != 9)
+                cmd.Parameters.AddWithValue("@vrstaTransakcije", b);
             cmd.Parameters.AddWithValue("@odDatuma", odDatuma);
             cmd.Parameters.AddWithValue("@doDatuma", doDatuma);
             var sqlite = cmd.ExecuteReader();
 
             List<CSVPorez> porezi = new List<CSVPorez>();
             StringBuilder sb = new StringBuilder();
+            HashSet<string> racuni = new HashSet<string>();
 
             while (sqlite.Read())
             {
@@ -210,18 +220,22 @@ namespace PRITAVEL.Singletons
                 float i3 = sqlite.GetFloat(8);
                 float s3 = sqlite.GetFloat(9);
 
-                // The receipt's izlaz is passed with every tax slot it carries, so a receipt with
-                // two rates adds its izlaz to the bruto of both.
-                CSVZeroHelper(porezi, t1, i1, s1, izlaz);
-                CSVZeroHelper(porezi, t2, i2, s2, izlaz);
-                CSVZeroHelper(porezi, t3, i3, s3, izlaz);
+                // A row is one item: the receipt's tax counts on its first row only, and the item's
+                // izlaz goes to the rates whose label the item carries.
+                string oznake = sqlite.GetString(10);
+                bool prviRed = racuni.Add(sqlite.GetString(11));
+                CSVZeroHelper(porezi, t1, prviRed ? i1 : 0, s1, oznake.Contains(t1) ? izlaz : 0);
+                CSVZeroHelper(porezi, t2, prviRed ? i2 : 0, s2, oznake.Contains(t2) ? izlaz : 0);
+                CSVZeroHelper(porezi, t3, prviRed ? i3 : 0, s3, oznake.Contains(t3) ? izlaz : 0);
             }
+            sqlite.Close();
+            cmd.Dispose();
 
             for (int i = 0; i < porezi.Count; i++)
             {
                 var p = porezi[i];
 
-                sb.AppendLine(p.oznaka + ", " + p.stopa + ", " + p.bruto + ", " + p.porez);
+                sb.AppendLine(p.oznaka + ", " + p.stopa.ToString(CultureInfo.InvariantCulture) + ", " + p.bruto.ToString(CultureInfo.InvariantCulture) + ", " + p.porez.ToString(CultureInfo.InvariantCulture));
             }
 
 
@@ -256,15 +270,15 @@ namespace PRITAVEL.Singletons
                 csv.oznaka = tarifa;
                 csv.porez = iznos;
                 csv.stopa = stopa;
-                // Here bruto means izlaz plus tax. Example: izlaz 100 with tax 20 gives 120.
-                csv.bruto = (totalAmount + iznos);
+                // Here bruto is the items' izlaz, which already includes the tax.
+                csv.bruto = totalAmount;
 
                 list.Add(csv);
             }
             else
             {
                 csv.porez += iznos;
-                csv.bruto += (totalAmount + iznos);
+                csv.bruto += totalAmount;
             }
         }
 
@@ -273,14 +287,13 @@ namespace PRITAVEL.Singletons
             GetTip(tipRacuna, tipTransakcije, out string a, out string b);
 
 
-            // The query joins racun_s, so a header's payment amounts are counted once for every
-            // item row of that receipt.
-            string sql = "SELECT z.uplata_cek, z.uplata_kes, z.uplata_kartica, z.uplata_mobilni_novac, z.uplata_ostalo, z.uplata_vaucer, z.uplata_virman  FROM racun_z z INNER JOIN racun_s s on z.pfr_broj_racuna = s.pfr_broj_racuna WHERE z.pfr_vrsta_racuna = @vrstaRacuna and z.pfr_vrsta_transakcije = @vrstaTransakcije and z.pfr_datum >= @odDatuma and z.pfr_datum <= @doDatuma;";
+            // One row a receipt, so each receipt's payment amounts count once.
+            string sql = "SELECT z.uplata_cek, z.uplata_kes, z.uplata_kartica, z.uplata_mobilni_novac, z.uplata_ostalo, z.uplata_vaucer, z.uplata_virman  FROM racun_z z WHERE z.pfr_vrsta_racuna = @vrstaRacuna and z.pfr_vrsta_transakcije = @vrstaTransakcije and z.pfr_datum >= @odDatuma and z.pfr_datum <= @doDatuma;";
 
             // Code 9 drops the transaction-type filter. The @vrstaTransakcije parameter is only
             // bound when that placeholder is present.
             if (tipTransakcije == 9)
-                sql = "SELECT z.uplata_cek, z.uplata_kes, z.uplata_kartica, z.uplata_mobilni_novac, z.uplata_ostalo, z.uplata_vaucer, z.uplata_virman  FROM racun_z z INNER JOIN racun_s s on z.pfr_broj_racuna = s.pfr_broj_racuna WHERE z.pfr_vrsta_racuna = @vrstaRacuna and z.pfr_datum >= @odDatuma and z.pfr_datum <= @doDatuma;";
+                sql = "SELECT z.uplata_cek, z.uplata_kes, z.uplata_kartica, z.uplata_mobilni_novac, z.uplata_ostalo, z.uplata_vaucer, z.uplata_virman  FROM racun_z z WHERE z.pfr_vrsta_racuna = @vrstaRacuna and z.pfr_datum >= @odDatuma and z.pfr_datum <= @doDatuma;";
 
 
             var cmd = new SQLiteCommand(sql, sqlite_conn);
@@ -313,11 +326,15 @@ namespace PRITAVEL.Singletons
                 CSVOneHelper(csv, "Vaučer", vaucer);
                 CSVOneHelper(csv, "Virman", virman);
             }
+            sqlite.Close();
+            cmd.Dispose();
 
-            // Deposit and withdrawal totals take every row of uplata_isplata. They are not limited
-            // by the date range or the receipt type.
-            sql = "select uplata, isplata from uplata_isplata;";
-            sqlite = new SQLiteCommand(sql, sqlite_conn).ExecuteReader();
+            // Deposit and withdrawal totals take the rows of uplata_isplata within the date range.
+            sql = "select uplata, isplata from uplata_isplata where datum_i_vreme >= @odDatuma and datum_i_vreme <= @doDatuma;";
+            cmd = new SQLiteCommand(sql, sqlite_conn);
+            cmd.Parameters.AddWithValue("@odDatuma", odDatuma);
+            cmd.Parameters.AddWithValue("@doDatuma", doDatuma);
+            sqlite = cmd.ExecuteReader();
 
             float uplate = 0, isplate = 0;
 
@@ -326,13 +343,15 @@ namespace PRITAVEL.Singletons
                 uplate += sqlite.GetFloat(0);
                 isplate += sqlite.GetFloat(1);
             }
+            sqlite.Close();
+            cmd.Dispose();
 
-            sb.AppendLine("uplate: " + uplate.ToString());
-            sb.AppendLine("isplate: " + isplate.ToString());
+            sb.AppendLine("uplate: " + uplate.ToString(CultureInfo.InvariantCulture));
+            sb.AppendLine("isplate: " + isplate.ToString(CultureInfo.InvariantCulture));
 
             for (int i = 0; i < csv.Count; i++)
             {
-                sb.AppendLine(csv[i].oznaka + ", " + csv[i].iznos);
+                sb.AppendLine(csv[i].oznaka + ", " + csv[i].iznos.ToString(CultureInfo.InvariantCulture));
             }
 
             return sb.ToString();

@@ -5,6 +5,7 @@ using System.Data.SQLite;
 using PRITAVEL.Data;
 using System.Text;
 using System.Data.Common;
+using System.Globalization;
 
 namespace PRITAVEL.Singletons
 {
@@ -22,10 +23,10 @@ namespace PRITAVEL.Singletons
 
             GetTip(tipRacuna, tipTransakcije, out tipRacuna2, out tipTransakcije2);
 
-            if(tipTransakcije == 9)
+            if(tipTransakcije != 9)
             {
-                // Only when tipTransakcije is 9 is the transaction type filtered, using the name
-                // GetTip returned for 9. Any other value exports every transaction type.
+                // As in GetCSVOne, the transaction type is filtered unless tipTransakcije is 9,
+                // which exports every transaction type.
                 ceoUpit = "SELECT s.gtin, s.naziv_robe, s.izlaz/s.prod_cena as kolicina, s.prod_cena FROM racun_z z INNER JOIN racun_s s on z.pfr_broj_racuna = s.pfr_broj_racuna WHERE z.pfr_vrsta_racuna = '" + tipRacuna2 + "' and z.pfr_vrsta_transakcije = '" + tipTransakcije2 + "' and z.pfr_datum >= @odDatuma and z.pfr_datum <= @doDatuma;";
             }
             else
@@ -76,6 +77,8 @@ namespace PRITAVEL.Singletons
                     perItems.Add(temp);
                 }
             }
+            rdr.Close();
+            cmd.Dispose();
 
             StringBuilder sb = new StringBuilder();
 
@@ -84,7 +87,10 @@ namespace PRITAVEL.Singletons
             for(int i=0; i < perItems.Count; i++)
             {
                 var current = perItems[i];
-                sb.AppendLine(current.gtin + ", " + current.naziv + ", " + current.kolicina.ToString() + ", " + current.prod_cena.ToString()); 
+                // Numbers are written with a decimal point and a name holding the separator is
+                // quoted, so the columns stay apart under any culture.
+                string naziv = current.naziv.Contains(",") || current.naziv.Contains("\"") ? "\"" + current.naziv.Replace("\"", "\"\"") + "\"" : current.naziv;
+                sb.AppendLine(current.gtin + ", " + naziv + ", " + current.kolicina.ToString(CultureInfo.InvariantCulture) + ", " + current.prod_cena.ToString(CultureInfo.InvariantCulture)); 
             }
 
             return sb.ToString();               
