@@ -4,9 +4,13 @@
 using System;
 using System.Data.SQLite;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Net.Http;
 using System.Text;
+using System.Threading;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using PRITAVEL;
 using PRITAVEL.Data;
 using PRITAVEL.Singletons;
@@ -81,6 +85,57 @@ namespace ESIR.Tests
             Assert.Contains("PRESEK STANJA", report);
             Assert.Contains("Mika", report);
             Assert.Matches(@"Gotovina: +120,00", report);
+        }
+
+        [Fact]
+        public void Reports_CountTheirDayAndTypeOnce_PaymentsHoldTheTax_CsvKeepsItsColumns()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            TaxRate rates = TaxRetesS.Ins.currentTaxRate;
+            DateTime presek = DatabaseSQLiteS.Ins.poslednjiPresek;
+            void Racun(int broj, string datum, string transakcija, string stavke, string porezi, float kes) =>
+                DatabaseSQLiteS.Ins.InsertRacun(JObject.Parse("{\"invoiceType\":\"Normal\",\"transactionType\":\"" + transakcija + "\",\"cashier\":\"Ana\",\"items\":[" + stavke +
+                    "],\"payment\":[{\"amount\":" + kes + ",\"paymentType\":\"Cash\"}]}"), JObject.Parse("{\"totalCounter\":" + broj + ",\"sdcDateTime\":\"" + datum + "\",\"taxItems\":[" + porezi + "]}"), "r" + broj, 0, 0);
+            const string Hleb = "{\"name\":\"Hleb\",\"labels\":[\"Ђ\"],\"unitPrice\":60,\"totalAmount\":", Sol = "{\"name\":\"Sol, fina\",\"labels\":[],\"unitPrice\":12.5,\"totalAmount\":50}";
+            try
+            {
+                db.Execute("delete from racun_s; delete from racun_z; delete from uplata_isplata; insert or ignore into kasir(ime, password) values(@id, '');", "Ana");
+                db.Execute("insert into uplata_isplata(datum_i_vreme, uplata, isplata) values(@id, 999, 0);", "2020-01-01 00:00:00");
+                DatabaseSQLiteS.Ins.InsertUplataIsplata(100, 0);
+                Racun(1, "2024-03-05T10:00:00", "Sale", Hleb + "120}, {\"name\":\"Mleko\",\"labels\":[\"Е\"],\"unitPrice\":44,\"totalAmount\":110}, " + Sol,
+                    "{\"label\":\"Ђ\",\"rate\":20,\"amount\":20}, {\"label\":\"Е\",\"rate\":10,\"amount\":10}", 280);
+                Racun(2, "2024-03-06T09:00:00", "Sale", Sol, "", 50);
+                Racun(3, "2024-03-04T12:00:00", "Refund", Hleb + "60}", "{\"label\":\"Ђ\",\"rate\":20,\"amount\":10}", 60);
+                TaxRetesS.Ins.currentTaxRate = JsonConvert.DeserializeObject<TaxRate>("{\"taxCategories\":[{\"taxRates\":[{\"label\":\"Ђ\",\"rate\":20},{\"label\":\"Е\",\"rate\":10}]}]}");
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+
+                string dan = DatabaseSQLiteS.Ins.GetPresekStanjaDnevniIzvestajForPrint("2024-03-05");
+                foreach (string line in new[] { "Ukupan promet: +280,00", "Uk. promet bez poreza: +250,00", "Ana +280,00", "Gotovina: +280,00" })
+                    Assert.Matches(line, dan);
+                DatabaseSQLiteS.Ins.poslednjiPresek = new DateTime(2024, 3, 5, 10, 30, 0);
+                Assert.Matches("Gotovina: +50,00", DatabaseSQLiteS.Ins.GetPresekStanjaDnevniIzvestajForPrint(""));
+                Assert.Matches("Ana +280,00", DatabaseSQLiteS.Ins.GetIzvestajPoKasirima("2024-03-05"));
+                Assert.Matches(@"Sol, fina\(\) +4,00 +12,50", DatabaseSQLiteS.Ins.GetIzvestajPoArtiklima("2024-03-05"));
+
+                string csvOne = DatabaseSQLiteS.Ins.GetCSVOne(0, 0, "2024-03-04", "2099-01-01");
+                Assert.Contains("Keš, 330", csvOne);
+                Assert.Contains("uplate: 100", csvOne);
+                string sales = DatabaseSQLiteS.Ins.GetCSVZero(0, 0, "2024-03-04", "2099-01-01");
+                Assert.Contains("Ђ, 20, 120, 20", sales);
+                Assert.Contains("Е, 10, 110, 10", sales);
+                Assert.Equal("Ђ, 20, 60, 10", DatabaseSQLiteS.Ins.GetCSVZero(0, 1, "2024-03-04", "2099-01-01").Trim());
+                Assert.Equal(", Hleb, 1, 60", DatabaseSQLiteS.Ins.GetCSVTwo(0, 1, "2024-03-04", "2099-01-01").Trim());
+                string items = DatabaseSQLiteS.Ins.GetCSVTwo(0, 0, "2024-03-04", "2099-01-01");
+                Assert.Contains(", Mleko, 2.5, 44", items);
+                Assert.Contains("\"Sol, fina\", 8, 12.5", items);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+                TaxRetesS.Ins.currentTaxRate = rates;
+                DatabaseSQLiteS.Ins.poslednjiPresek = presek;
+                db.Execute("delete from racun_s; delete from racun_z; delete from uplata_isplata;");
+            }
         }
 
         [Fact]

@@ -29,7 +29,7 @@ namespace PRITAVEL.Singletons
             StringBuilder sb = new StringBuilder();
             // Only NORMAL and ADVANCE receipts are counted. The date filter is a string comparison
             // on pfr_datum: after the cut-off time, or within the day forDay.
-            SQLiteCommand racuniCmd = new SQLiteCommand("SELECT pfr_vrsta_racuna, pfr_vrsta_transakcije, kasir, porez_tarifa_1, porez_stopa_1, porez_iznos_1, porez_tarifa_2, porez_stopa_2, porez_iznos_2, porez_tarifa_3, porez_stopa_3, porez_iznos_3, uplata_kes, uplata_cek, uplata_kartica, uplata_virman, uplata_vaucer, uplata_mobilni_novac, uplata_ostalo, avans_uplata, avans_porez from racun_z r where (pfr_vrsta_racuna = 'NORMAL' or pfr_vrsta_racuna = 'ADVANCE') and r.pfr_datum > @forDay and r.pfr_datum like @dan", sqlite_conn);
+            SQLiteCommand racuniCmd = new SQLiteCommand("SELECT pfr_vrsta_racuna, pfr_vrsta_transakcije, kasir, porez_tarifa_1, porez_stopa_1, porez_iznos_1, porez_tarifa_2, porez_stopa_2, porez_iznos_2, porez_tarifa_3, porez_stopa_3, porez_iznos_3, uplata_kes, uplata_cek, uplata_kartica, uplata_virman, uplata_vaucer, uplata_mobilni_novac, uplata_ostalo, avans_uplata, avans_porez from racun_z r where (pfr_vrsta_racuna = 'NORMAL' or pfr_vrsta_racuna = 'ADVANCE') and r.pfr_datum >= @forDay and r.pfr_datum like @dan", sqlite_conn);
             racuniCmd.Parameters.AddWithValue("@forDay", forDay);
             racuniCmd.Parameters.AddWithValue("@dan", now ? "%" : forDay + "%");
             sqlite_reader = racuniCmd.ExecuteReader();
@@ -127,7 +127,7 @@ namespace PRITAVEL.Singletons
             ukupno = gotovina + cek + platnaKartica + virman + vaucer + mobilniNovac + ostalo;
             sqlite_reader.Close();
             // The items' izlaz (with tax) of the same receipts, by the same conditions.
-            racuniCmd.CommandText = "select s.izlaz from racun_s s\r\n                inner join racun_z r on s.pfr_broj_racuna = r.pfr_broj_racuna\r\n                where (r.pfr_vrsta_racuna = 'NORMAL' or r.pfr_vrsta_racuna = 'ADVANCE') and r.pfr_datum > @forDay and r.pfr_datum like @dan; ";
+            racuniCmd.CommandText = "select s.izlaz from racun_s s\r\n                inner join racun_z r on s.pfr_broj_racuna = r.pfr_broj_racuna\r\n                where (r.pfr_vrsta_racuna = 'NORMAL' or r.pfr_vrsta_racuna = 'ADVANCE') and r.pfr_datum >= @forDay and r.pfr_datum like @dan; ";
             sqlite_reader = racuniCmd.ExecuteReader();
             float ukupnoBezPoreza = 0f;
             while (sqlite_reader.Read())
