@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Drawing.Printing;
+using System.Reflection;
 using PRITAVEL;
 using Xunit;
 
@@ -39,6 +41,16 @@ namespace ESIR.Tests
 
             Printer.Print(new List<InvoiceLine> { new InvoiceLine("КРАЈ ФИСКАЛНОГ РАЧУНА"), new InvoiceLine("Hvala") }, PrintType.NORMAL, OpenDrawerHow.AFTER);
             AssertNewPdf(since);
+        }
+
+        [Fact]
+        public void InitPrinterSettings_Twice_KeepsOnePageHandler()
+        {
+            Printer.InitPrinterSettings("Receipts");
+            Printer.InitPrinterSettings("Receipts");
+
+            FieldInfo handler = typeof(PrintDocument).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).First(f => f.FieldType == typeof(PrintPageEventHandler));
+            Assert.Single(((Delegate)handler.GetValue(Printer.printDoc)).GetInvocationList());
         }
     }
 }

@@ -52,8 +52,9 @@ namespace PRITAVEL
             }
 
             printDoc.PrinterSettings.PrinterName = printerName;
-            // Every call adds another PrintPage handler to the shared document, so calling this
-            // twice makes each page render twice.
+            // The handler is detached first, so calling this again leaves one PrintPage handler on
+            // the shared document and each page renders once.
+            printDoc.PrintPage -= new PrintPageEventHandler(Pdoc_PrintPage);
             printDoc.PrintPage += new PrintPageEventHandler(Pdoc_PrintPage);
 
             Margins margins = new Margins();
@@ -85,10 +86,9 @@ namespace PRITAVEL
         {
             int zoom = SettingsS.Ins.zoom;
 
-            // X is scaled from the current Y before Y is overwritten, so the order of these two
-            // lines matters. With zoom 100 and dpi_to_use 203, Y becomes 203 and X takes the old Y
-            // unchanged.
-            printDoc.DefaultPageSettings.PrinterResolution.X = (printDoc.DefaultPageSettings.PrinterResolution.Y * zoom) / 100;
+            // X and Y both follow the receipt's DPI scaled by zoom. With zoom 100 and dpi_to_use
+            // 203, both become 203.
+            printDoc.DefaultPageSettings.PrinterResolution.X = needed_Printer_DPI * zoom / 100;
             printDoc.DefaultPageSettings.PrinterResolution.Y = needed_Printer_DPI * zoom / 100;
 
             printDoc.DefaultPageSettings.Margins.Top = 0;

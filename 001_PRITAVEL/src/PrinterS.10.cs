@@ -42,10 +42,10 @@ namespace PRITAVEL
                 }
 
                 // If no space falls within the width, the whole remainder is chunked at fixed
-                // width and the loop ends there.
+                // width and the loop ends there. The chunks already end with a newline.
                 if (foundSpace == false)
                 {
-                    s.AppendLine(SingleLineStringToMultilineNoSpace(line, center));
+                    s.Append(SingleLineStringToMultilineNoSpace(line, center));
                     return s.ToString();
                 }
 

@@ -22,7 +22,9 @@ namespace PRITAVEL
             int paddingKsef = 0;
             if (!IsFiskalniRacun(req))
             {
-                ksefPotpis = TextToImage("   OVO NIJE\r\nFISKALNI RACUN", new Font(fontFamily, 15));
+                Font ksefFont = new Font(fontFamily, 15);
+                ksefPotpis = TextToImage("   OVO NIJE\r\nFISKALNI RACUN", ksefFont);
+                ksefFont.Dispose();
                 // Overlaps the notice by 25 pixels with what follows, so only its height beyond 25
                 // pushes the later sections down.
                 paddingKsef = ksefPotpis.Height - 25;
@@ -61,6 +63,8 @@ namespace PRITAVEL
             }
 
             finalImage.Save(v, ImageFormat.Png);
+            finalImage.Dispose();
+            ksefPotpis?.Dispose();
         }
 
         /// <summary>
@@ -85,7 +89,9 @@ namespace PRITAVEL
                 PrintDocument p = new PrintDocument();
                 float fSize = SettingsS.Ins.printerFontSize;
 
-                Bitmap textImg = TextToImage(text, new Font(fontFamily, fSize));
+                Font font = new Font(fontFamily, fSize);
+                Bitmap textImg = TextToImage(text, font);
+                font.Dispose();
                 p.PrintPage += delegate (object sender, PrintPageEventArgs e)
                 {
                     e.Graphics.DrawImage(textImg, 0, 0, textImg.Width, textImg.Height);
@@ -101,6 +107,8 @@ namespace PRITAVEL
                 }
 
                 p.Print();
+                textImg.Dispose();
+                p.Dispose();
             }
             catch (Exception e)
             {
@@ -122,6 +130,7 @@ namespace PRITAVEL
                 p.PrintController = this.printController;
                 p.PrinterSettings.PrinterName = SettingsS.Ins.printerName;
                 p.Print();
+                p.Dispose();
             }
             catch (Exception e)
             {
@@ -135,7 +144,10 @@ namespace PRITAVEL
             // 500x500 either way.
             QrCode qrCode = new QrCode(qrGenerator.CreateQrCode(verificationUrl, QRCodeGenerator.ECCLevel.L));
             Bitmap qrImage = qrCode.GetGraphic(4, Color.Black, Color.White, false);
-            return ResizeBitmap(qrImage, 500, 500);
+            Bitmap resized = ResizeBitmap(qrImage, 500, 500);
+            qrImage.Dispose();
+            qrCode.Dispose();
+            return resized;
         }
 
         private Bitmap TextToImage(string text, Font font)

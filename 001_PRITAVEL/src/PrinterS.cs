@@ -87,9 +87,11 @@ namespace PRITAVEL
                     receipt3 = receipt[receipt.Length - 1];
 
                 float fontSize = SettingsS.Ins.printerFontSize;
-                Image receiptIMG1 = TextToImage(receipt1.ToString(), new Font(fontFamily, fontSize));
+                Font font = new Font(fontFamily, fontSize);
+                Image receiptIMG1 = TextToImage(receipt1.ToString(), font);
                 var receipt2 = VerifUrlToImage(respJO.verificationUrl.ToString());
-                Image receiptIMG3 = TextToImage(receipt3, new Font(fontFamily, fontSize));
+                Image receiptIMG3 = TextToImage(receipt3, font);
+                font.Dispose();
                 float qrCodeSize = SettingsS.Ins.printerQRCodeSize;
                 setDPI(receipt2, qrCodeSize, qrCodeSize);
                 // Converts millimetres to pixels at 96 DPI (96 / 25.4 ≈ 3.7795), so a 40 mm QR
@@ -114,6 +116,12 @@ namespace PRITAVEL
 
                 p.PrinterSettings.PrinterName = SettingsS.Ins.printerName;
                 p.Print();
+                // The page handler draws these images while Print runs, so they are released only
+                // after it returns.
+                receiptIMG1.Dispose();
+                receipt2.Dispose();
+                receiptIMG3.Dispose();
+                p.Dispose();
 
                 return true;
             }
