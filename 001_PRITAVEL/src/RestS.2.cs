@@ -4,6 +4,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Http;
@@ -132,8 +133,8 @@ namespace PRITAVEL
                     sb.Append("\"gtin\": " + jsonStr(tempArt.gtin) + ",");
                 
                 sb.Append("\"name\": " + jsonStr(tempArt.naziv_robe) + "," +
-                                    "\"quantity\":" + req.items[i].kolicina + "," +
-                                      "\"unitPrice\": " + tempArt.prod_cena + ",\"labels\": [");
+                                    "\"quantity\":" + req.items[i].kolicina.ToString(CultureInfo.InvariantCulture) + "," +
+                                      "\"unitPrice\": " + tempArt.prod_cena.ToString(CultureInfo.InvariantCulture) + ",\"labels\": [");
 
                 for (int o = 0; o < req.items[i].tax_labels.Length; o++)
                 {
@@ -144,9 +145,9 @@ namespace PRITAVEL
                 }
 
                 // totalAmount is the database price times quantity cast to float, e.g. 107.5 * 2 =
-                // 215. Numbers are concatenated with the process culture, so a culture with a
-                // decimal comma would write invalid JSON here and in the payment amounts.
-                sb.Append("],\"totalAmount\": " + (tempArt.prod_cena * (float)req.items[i].kolicina) + "}");
+                // 215. Numbers are written in the invariant culture, as JSON needs a decimal point
+                // whatever the machine's locale, here and in the payment amounts.
+                sb.Append("],\"totalAmount\": " + (tempArt.prod_cena * (float)req.items[i].kolicina).ToString(CultureInfo.InvariantCulture) + "}");
 
                 artikli.Add(tempArt);
 
@@ -160,20 +161,20 @@ namespace PRITAVEL
             sb.Append("\"payment\": [");
             //provjeri sve placene metode plaćanja
             if (req.uplata_ostalo != 0)
-                sb.Append("{\"amount\": " + req.uplata_ostalo + ",\"paymentType\": 0},");
+                sb.Append("{\"amount\": " + req.uplata_ostalo.ToString(CultureInfo.InvariantCulture) + ",\"paymentType\": 0},");
             // The cash entry is always written, even with amount 0. That keeps the array non-empty
             // and guarantees a trailing comma for the Remove below.
-            sb.Append("{\"amount\": " + req.uplata_kes + ",\"paymentType\": 1},");
+            sb.Append("{\"amount\": " + req.uplata_kes.ToString(CultureInfo.InvariantCulture) + ",\"paymentType\": 1},");
             if (req.uplata_kartica != 0)
-                sb.Append("{\"amount\": " + req.uplata_kartica + ",\"paymentType\": 2},");
+                sb.Append("{\"amount\": " + req.uplata_kartica.ToString(CultureInfo.InvariantCulture) + ",\"paymentType\": 2},");
             if (req.uplata_cek != 0)
-                sb.Append("{\"amount\": " + req.uplata_cek + ",\"paymentType\": 3},");
+                sb.Append("{\"amount\": " + req.uplata_cek.ToString(CultureInfo.InvariantCulture) + ",\"paymentType\": 3},");
             if (req.uplata_virman != 0)
-                sb.Append("{\"amount\": " + req.uplata_virman + ",\"paymentType\": 4},");
+                sb.Append("{\"amount\": " + req.uplata_virman.ToString(CultureInfo.InvariantCulture) + ",\"paymentType\": 4},");
             if (req.uplata_vaucer != 0)
-                sb.Append("{\"amount\": " + req.uplata_vaucer + ",\"paymentType\": 5},");
+                sb.Append("{\"amount\": " + req.uplata_vaucer.ToString(CultureInfo.InvariantCulture) + ",\"paymentType\": 5},");
             if (req.uplata_mobilni_novac != 0)
-                sb.Append("{\"amount\": " + req.uplata_mobilni_novac + ",\"paymentType\": 6},");
+                sb.Append("{\"amount\": " + req.uplata_mobilni_novac.ToString(CultureInfo.InvariantCulture) + ",\"paymentType\": 6},");
 
             // Drops the trailing comma left by the last payment entry. It relies on the cash entry
             // always being appended.
@@ -222,9 +223,8 @@ namespace PRITAVEL
                 return "";
             pos += "/invoices/".Length;
 
-            // Returns "" when nothing follows "/invoices/". It also returns "" when exactly one
-            // character follows, so a one-character id is never returned.
-            if (pos >= url.Length - 1)
+            // Returns "" when nothing follows "/invoices/".
+            if (pos >= url.Length)
                 return "";
 
             return url.Substring(pos, url.Length - pos);

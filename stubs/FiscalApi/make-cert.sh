@@ -8,8 +8,7 @@
 # CERT_O (company), CERT_OU (shop) and CERT_SERIAL (JID). With CERT_TIN (PIB) set, the TIN is put
 # in an extension found through the first Enhanced Key Usage OID, the way getTinAndTaxCoreURL
 # looks for it (an OID that starts with the EKU's first 7 characters and ends in 6, raw value the
-# TIN as text). That works on .NET; Mono names the EKU extension "Extended Key Usage", so there the
-# ESIR finds no TIN and logs a failure for the extension that has no friendly name.
+# TIN as text).
 #
 # VSDCApiClientS.SetVSDCSettings cuts "OU=", "SERIALNUMBER=" and "O=" out of
 # X509Certificate2.Subject, each up to the next comma, so none of them may be the last part.

@@ -48,14 +48,14 @@ namespace PRITAVEL.Singletons
                 var fl = FileS.GetAppBaseDir() + "\\data\\taxrates.json";
                 if (System.IO.File.Exists(fl))
                 {
-                    // Once the main file exists, ret is already true, so the backup is read only
-                    // when the main file is absent.
-                    ret = true;
+                    // ret turns true only once the main file has loaded with tax categories, so
+                    // the backup is also read when the main file is empty or corrupt.
 
                     var fileContents = FileS.ReadAllText(fl);
                     currentTaxRate = JsonConvert.DeserializeObject<TaxRate>(fileContents);
                     if (currentTaxRate.taxCategories.Count > 0)
                     {
+                        ret = true;
                     }
                 }
             }
@@ -192,14 +192,14 @@ namespace PRITAVEL.Singletons
 
                 if (categoryType == 2)
                 {
-                    fixedTaxSum += pdvTaxPercentage * kolicina;
-                    MPczm_pdvCalcRez = fixedTaxSum;
+                    MPczm_pdvCalcRez = pdvTaxPercentage * kolicina;
+                    fixedTaxSum += MPczm_pdvCalcRez;
                 }
                 else if (categoryType == 1)
                 {
                     // This extracts a 2% tax already contained in the amount: 102 * 2 / 102 = 2.
-                    porez_pdvPoSvakojTaksi += (iznos - fixedTaxSum) * 2f / 102f;
-                    MPczm_pdvCalcRez = porez_pdvPoSvakojTaksi;
+                    MPczm_pdvCalcRez = (iznos - fixedTaxSum) * 2f / 102f;
+                    porez_pdvPoSvakojTaksi += MPczm_pdvCalcRez;
                 }
                 else
                     MPczm_pdvCalcRez = (iznos - fixedTaxSum - porez_pdvPoSvakojTaksi) * pdvTaxPercentage / (100 + taxOnNetRatesSum);

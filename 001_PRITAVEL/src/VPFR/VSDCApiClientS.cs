@@ -142,6 +142,7 @@ namespace PRITAVEL.VPFR
                 ServicePointManager.Expect100Continue = true;
                 ServicePointManager.DefaultConnectionLimit = 9999;
 
+                client?.Dispose();
                 client = new HttpClient(httpClientHandler);
                 if (text2 != null && text2.Length > 0)
                 {
@@ -368,7 +369,8 @@ namespace PRITAVEL.VPFR
             {
                 foreach (X509Extension extension in x509.Extensions)
                 {
-                    if (!extension.Oid.FriendlyName.Equals("Enhanced Key Usage"))
+                    // Enhanced Key Usage, by OID: its friendly name varies with platform and locale.
+                    if (!extension.Oid.Value.Equals("2.5.29.37"))
                     {
                         continue;
                     }
