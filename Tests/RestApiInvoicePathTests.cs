@@ -6,7 +6,11 @@ using System.Data.SQLite;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Net;
 using System.Net.Http;
+using System.Net.Security;
+using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using Newtonsoft.Json;
@@ -135,6 +139,39 @@ namespace ESIR.Tests
                 TaxRetesS.Ins.currentTaxRate = rates;
                 DatabaseSQLiteS.Ins.poslednjiPresek = presek;
                 db.Execute("delete from racun_s; delete from racun_z; delete from uplata_isplata;");
+            }
+        }
+
+        [Fact]
+        public void LpfrOverHttps_WithAnUntrustedCertificate_IsRefused()
+        {
+            var cert = new X509Certificate2(Hosts.MakeCertificate(Path.Combine(Path.GetTempPath(), "esir-tls-" + Guid.NewGuid().ToString("N")), "lpfr.pfx", "tajna"), "tajna");
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    using (var tls = new SslStream(listener.AcceptTcpClient().GetStream()))
+                    {
+                        tls.AuthenticateAsServer(cert);
+                        tls.Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 2\r\nConnection: close\r\n\r\n{}"));
+                    }
+                }
+                catch (Exception) { }
+            }).Start();
+            string lpfrIP = SettingsS.Ins.lpfrIP;
+            try
+            {
+                // A refused LPFR is shown on the main window.
+                Ui.Run(() => Assert.NotEqual(IntPtr.Zero, new MainForm().Handle));
+                SettingsS.Ins.lpfrIP = "https://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/api/v3";
+                Assert.False(APIClientS.Ins.lpfr_status(out string response), response);
+            }
+            finally
+            {
+                SettingsS.Ins.lpfrIP = lpfrIP;
+                listener.Stop();
             }
         }
 
