@@ -1,6 +1,9 @@
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using PRITAVEL;
 using PRITAVEL.Singletons;
@@ -50,6 +53,45 @@ namespace ESIR.Tests
             finally
             {
                 Hosts.Stop(server);
+            }
+        }
+
+        /// <summary>An update server that answers an error page (500, HTML) starts no update.</summary>
+        [Fact]
+        public void UpdateCheck_ErrorPageDoesNotStartUpdater()
+        {
+            int port = Hosts.FreePort();
+            var listener = new HttpListener();
+            listener.Prefixes.Add("http://localhost:" + port + "/");
+            listener.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    for (var ctx = listener.GetContext(); ; ctx = listener.GetContext())
+                    {
+                        bool online = ctx.Request.Url.AbsolutePath.EndsWith("/check-online");
+                        byte[] body = Encoding.UTF8.GetBytes(online ? "OK" : "<html><body>Internal Server Error</body></html>");
+                        ctx.Response.StatusCode = online ? 200 : 500;
+                        ctx.Response.OutputStream.Write(body, 0, body.Length);
+                        ctx.Response.Close();
+                    }
+                }
+                catch (System.Exception) { }
+            }) { IsBackground = true }.Start();
+            try
+            {
+                SettingsS.Ins.serverLink = "http://localhost:" + port;
+                LoggerS.Init();
+                LoggerS.RemoveLogs();
+                Assert.True(ServerS.Ins.AwakeInit());
+                ServerS.Ins.CheckForUpdateAndUpdate();
+                // The updater is not next to the test assembly: starting it would fail and be logged.
+                Assert.DoesNotContain(LoggerS.GetLogsList(), line => line.StartsWith("Check for updates error"));
+            }
+            finally
+            {
+                listener.Stop();
             }
         }
     }

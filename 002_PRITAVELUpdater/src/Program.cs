@@ -196,7 +196,7 @@ namespace PRITAVEL_Updater
                     var responsedata = client.PostAsync(license_server + "/esir/v2/set-target-version-to-fallback-version", data);
                     string responsetext = responsedata.GetAwaiter().GetResult().Content.ReadAsStringAsync().Result;
 
-                    if (!responsetext.Contains("ERROR") && !responsetext.Contains("<!DOCTYPE html>"))
+                    if (responsedata.Result.IsSuccessStatusCode && !responsetext.Contains("ERROR") && !responsetext.Contains("<!DOCTYPE html>"))
                     {
                         return responsetext;
                     }

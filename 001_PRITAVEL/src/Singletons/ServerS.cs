@@ -217,7 +217,7 @@ namespace PRITAVEL.Singletons
 
                 string response = result.GetResult().Content.ReadAsStringAsync().Result;
 
-                if(response.Contains("false"))
+                if(response.Contains("false") || !result.GetResult().IsSuccessStatusCode || !long.TryParse(response, out _))
                 {
                     return;
                 }
@@ -247,7 +247,7 @@ namespace PRITAVEL.Singletons
 
                     response = result.GetResult().Content.ReadAsStringAsync().Result;
 
-                    if(response.Contains("ERROR"))
+                    if(response.Contains("ERROR") || !result.GetResult().IsSuccessStatusCode)
                     {
                         check++;
                         continue;
@@ -345,7 +345,7 @@ namespace PRITAVEL.Singletons
 
                 DateTime now = DateTime.Now;
 
-                long ts = long.Parse(now.ToString("yyyyMMddhhmmss"));
+                long ts = long.Parse(now.ToString("yyyyMMddHHmmss"));
 
                 foreach (var log in logs)
                 {
