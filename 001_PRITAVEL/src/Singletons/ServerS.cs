@@ -217,7 +217,7 @@ namespace PRITAVEL.Singletons
 
                 string response = result.GetResult().Content.ReadAsStringAsync().Result;
 
-                if(response.Contains("false") || !result.GetResult().IsSuccessStatusCode || !long.TryParse(response, out _))
+                if(response.Contains("false") || !result.GetResult().IsSuccessStatusCode || response.Contains(@"<!DOCTYPE html>"))
                 {
                     return;
                 }
