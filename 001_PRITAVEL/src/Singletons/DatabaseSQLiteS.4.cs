@@ -258,13 +258,12 @@ namespace PRITAVEL.Singletons
                 // Unlike the daily report, this matches the day by prefix. A forDay of
                 // "2024-01-05" becomes "2024-01-05%", so only timestamps starting with that date
                 // are counted.
-                SQLiteCommand cmd = new SQLiteCommand("select uplata_kes, uplata_cek, uplata_kartica, uplata_virman, uplata_vaucer, uplata_mobilni_novac, uplata_ostalo, porez_iznos_1, porez_iznos_2, porez_iznos_3" +
+                SQLiteCommand cmd = new SQLiteCommand("select uplata_kes, uplata_cek, uplata_kartica, uplata_virman, uplata_vaucer, uplata_mobilni_novac, uplata_ostalo" +
                     " from racun_z where (pfr_vrsta_racuna = 'NORMAL' or pfr_vrsta_racuna = 'ADVANCE') and kasir = @kasir and pfr_datum like @datum ;", sqlite_conn);
                 cmd.Parameters.AddWithValue("@kasir", kasiri[br]);
                 cmd.Parameters.AddWithValue("@datum", forDay + "%");
                 sqlite_reader = cmd.ExecuteReader();
                 float uplata = 0;
-                float porez = 0f;
                 while (sqlite_reader.Read())
                 {
                     uplata += sqlite_reader.GetFloat(0);
@@ -274,9 +273,6 @@ namespace PRITAVEL.Singletons
                     uplata += sqlite_reader.GetFloat(4);
                     uplata += sqlite_reader.GetFloat(5);
                     uplata += sqlite_reader.GetFloat(6);
-                    porez += sqlite_reader.GetFloat(7);
-                    porez += sqlite_reader.GetFloat(8);
-                    porez += sqlite_reader.GetFloat(9);
                 }
                 sqlite_reader.Close();
                 cmd.Dispose();
