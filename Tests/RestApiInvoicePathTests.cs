@@ -95,7 +95,7 @@ namespace ESIR.Tests
         public void Reports_CountTheirDayAndTypeOnce_PaymentsHoldTheTax_CsvKeepsItsColumns()
         {
             CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-            TaxRate rates = TaxRetesS.Ins.currentTaxRate;
+            TaxRate rates = TaxRatesS.Ins.currentTaxRate;
             DateTime presek = DatabaseSQLiteS.Ins.poslednjiPresek;
             void Racun(int broj, string datum, string transakcija, string stavke, string porezi, float kes) =>
                 DatabaseSQLiteS.Ins.InsertRacun(JObject.Parse("{\"invoiceType\":\"Normal\",\"transactionType\":\"" + transakcija + "\",\"cashier\":\"Ana\",\"items\":[" + stavke +
@@ -110,7 +110,7 @@ namespace ESIR.Tests
                     "{\"label\":\"Ђ\",\"rate\":20,\"amount\":20}, {\"label\":\"Е\",\"rate\":10,\"amount\":10}", 280);
                 Racun(2, "2024-03-06T09:00:00", "Sale", Sol, "", 50);
                 Racun(3, "2024-03-04T12:00:00", "Refund", Hleb + "60}", "{\"label\":\"Ђ\",\"rate\":20,\"amount\":10}", 60);
-                TaxRetesS.Ins.currentTaxRate = JsonConvert.DeserializeObject<TaxRate>("{\"taxCategories\":[{\"taxRates\":[{\"label\":\"Ђ\",\"rate\":20},{\"label\":\"Е\",\"rate\":10}]}]}");
+                TaxRatesS.Ins.currentTaxRate = JsonConvert.DeserializeObject<TaxRate>("{\"taxCategories\":[{\"taxRates\":[{\"label\":\"Ђ\",\"rate\":20},{\"label\":\"Е\",\"rate\":10}]}]}");
                 Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
 
                 string dan = DatabaseSQLiteS.Ins.GetPresekStanjaDnevniIzvestajForPrint("2024-03-05");
@@ -136,7 +136,7 @@ namespace ESIR.Tests
             finally
             {
                 Thread.CurrentThread.CurrentCulture = culture;
-                TaxRetesS.Ins.currentTaxRate = rates;
+                TaxRatesS.Ins.currentTaxRate = rates;
                 DatabaseSQLiteS.Ins.poslednjiPresek = presek;
                 db.Execute("delete from racun_s; delete from racun_z; delete from uplata_isplata;");
             }

@@ -326,7 +326,7 @@ namespace PRITAVEL
                 return false;
             }
 
-            TaxRetesS.Ins.GetTaxRatesFromLPFR(true);
+            TaxRatesS.Ins.GetTaxRatesFromLPFR(true);
 
             try
             {

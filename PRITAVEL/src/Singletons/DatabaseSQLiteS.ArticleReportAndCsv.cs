@@ -113,7 +113,7 @@ namespace PRITAVEL.Singletons
 
                     // Tax is added on top of the summed izlaz, so PROMET and the grand total
                     // include tax while quantity stays as computed above.
-                    ukupno += TaxRetesS.Ins.calcPorez(ukupno, kolicinaUK, poresiPoArtiklu);
+                    ukupno += TaxRatesS.Ins.calcPorez(ukupno, kolicinaUK, poresiPoArtiklu);
                     ukupano += ukupno;
 
                 // Names whose label with its tariff suffix is longer than 14 characters no longer

@@ -4,7 +4,7 @@ using System.Threading;
 
 namespace PRITAVEL.Singletons
 {
-    internal partial class TaxRetesS
+    internal partial class TaxRatesS
     {
         public bool supportsZeroTax = true;
         public float nTax = 10f;

@@ -8,11 +8,11 @@ using Newtonsoft.Json;
 
 namespace PRITAVEL.Singletons
 {
-    internal partial class TaxRetesS
+    internal partial class TaxRatesS
     {
         private static readonly object slock = new object();
-        private static TaxRetesS instance = null;
-        public static TaxRetesS Ins
+        private static TaxRatesS instance = null;
+        public static TaxRatesS Ins
         {
             get
             {
@@ -24,7 +24,7 @@ namespace PRITAVEL.Singletons
                     {
                         if (instance == null)
                         {
-                            instance = new TaxRetesS();
+                            instance = new TaxRatesS();
                         }
                     }
                 }
@@ -34,7 +34,7 @@ namespace PRITAVEL.Singletons
         }
         public TaxRate currentTaxRate;
 
-        private TaxRetesS()
+        private TaxRatesS()
         {
             AutoInit();
         }
