@@ -101,35 +101,35 @@ namespace PRITAVEL.VPFR
                 // directory. A wrong password or a missing file throws here, and the method then
                 // returns false.
                 X509Certificate2 x509 = new X509Certificate2(AppDomain.CurrentDomain.BaseDirectory + "\\data\\pfx\\" + s.pfxName, s.pfxPassword);
-                string name = x509.Subject.Trim().ToString();
-                string text = "OU=";
+                string name = x509.Subject.Trim();
+                string tag = "OU=";
                 // If a tag is absent, IndexOf gives -1, so the start becomes tag length minus 1
                 // and the Substring further down may throw. If the tag is the last part of the
-                // subject there is no following comma, num2 is -1 and Substring throws.
-                int num = name.IndexOf(text) + text.Length;
-                int num2 = name.IndexOf(',', num);
-                text = "SERIALNUMBER=";
-                int num3 = name.IndexOf(text) + text.Length;
-                int num4 = name.IndexOf(',', num3);
+                // subject there is no following comma, ouEnd is -1 and Substring throws.
+                int ouStart = name.IndexOf(tag) + tag.Length;
+                int ouEnd = name.IndexOf(',', ouStart);
+                tag = "SERIALNUMBER=";
+                int serialStart = name.IndexOf(tag) + tag.Length;
+                int serialEnd = name.IndexOf(',', serialStart);
                 // "O=" also matches inside "OU=", so the result depends on which of the two
                 // appears first in the subject string.
-                text = "O=";
-                int num5 = name.IndexOf(text) + text.Length;
-                int num6 = name.IndexOf(',', num5);
-                lastNazivProdajnogMesta = name.Substring(num, num2 - num);
+                tag = "O=";
+                int oStart = name.IndexOf(tag) + tag.Length;
+                int oEnd = name.IndexOf(',', oStart);
+                lastNazivProdajnogMesta = name.Substring(ouStart, ouEnd - ouStart);
                 lastNazivProdajnogMesta = CleanDerStrings(lastNazivProdajnogMesta);
-                lastJID = name.Substring(num3, num4 - num3);
-                lastNazivPoslovnogSubjekta = name.Substring(num5, num6 - num5);
+                lastJID = name.Substring(serialStart, serialEnd - serialStart);
+                lastNazivPoslovnogSubjekta = name.Substring(oStart, oEnd - oStart);
                 lastNazivPoslovnogSubjekta = CleanDerStrings(lastNazivPoslovnogSubjekta);
-                getTinAndTaxCoreURL(x509, out lastPIB);
+                getTin(x509, out lastPIB);
 
                 // The URL read from the certificate is only a fallback; a non-empty vsdcUrl in the
                 // settings replaces it once the client has been built.
-                getVSDCUrl(x509, out var URL);
-                string text2 = s.vsdcUrl;
+                getVSDCUrl(x509, out var certificateUrl);
+                string configuredUrl = s.vsdcUrl;
                 HttpClientHandler httpClientHandler = new HttpClientHandler();
                 settings = s;
-                settings.vsdcUrl = URL;
+                settings.vsdcUrl = certificateUrl;
                 httpClientHandler.ClientCertificates.Add(x509);
                 httpClientHandler.ClientCertificateOptions = ClientCertificateOption.Manual;
                 httpClientHandler.SslProtocols = SslProtocols.Tls12;
@@ -144,9 +144,9 @@ namespace PRITAVEL.VPFR
 
                 client?.Dispose();
                 client = new HttpClient(httpClientHandler);
-                if (text2 != null && text2.Length > 0)
+                if (configuredUrl != null && configuredUrl.Length > 0)
                 {
-                    settings.vsdcUrl = text2;
+                    settings.vsdcUrl = configuredUrl;
                 }
 
                 // Every request sends the PAC header, so changing the PAC needs a new call to
@@ -190,24 +190,24 @@ namespace PRITAVEL.VPFR
 
         public string VSDC_EnvironmentParams()
         {
-            string result3;
+            string response;
             if (client == null)
             {
-                result3 = "greska";
+                response = "greska";
             }
             else
             {
                 try
                 {
                     HttpResponseMessage result = client.GetAsync(settings.vsdcUrl + "/environment-parameters").GetAwaiter().GetResult();
-                    result3 = result.Content.ReadAsStringAsync().Result;
+                    response = result.Content.ReadAsStringAsync().Result;
                 }
                 catch (Exception ex)
                 {
-                    result3 = ex.Message;
+                    response = ex.Message;
                 }
             }
-            return result3;
+            return response;
         }
            
 
@@ -249,9 +249,9 @@ namespace PRITAVEL.VPFR
                 try
                 {
                     StringContent content = new StringContent(posRequest, Encoding.UTF8, "application/json");
-                    HttpResponseMessage result2 = client.PostAsync(settings.vsdcUrl + "/invoices", content).GetAwaiter().GetResult();
+                    HttpResponseMessage httpResponse = client.PostAsync(settings.vsdcUrl + "/invoices", content).GetAwaiter().GetResult();
 
-                    invoiceResponse = result2.Content.ReadAsStringAsync().Result;
+                    invoiceResponse = httpResponse.Content.ReadAsStringAsync().Result;
 
                     if (invoiceResponse.Contains("signature"))
                         result = true;
@@ -284,10 +284,10 @@ namespace PRITAVEL.VPFR
         /// </summary>
         public string VSDC_Invoices_GET(string requestId)
         {
-            string result3;
+            string response;
             if (client == null)
             {
-                result3 = "greska";
+                response = "greska";
             }
             else
             {
@@ -295,14 +295,14 @@ namespace PRITAVEL.VPFR
                 try
                 {
                     HttpResponseMessage result = client.GetAsync(settings.vsdcUrl + "/invoices/" + requestId).GetAwaiter().GetResult();
-                    result3 = result.Content.ReadAsStringAsync().Result;
+                    response = result.Content.ReadAsStringAsync().Result;
                 }
                 catch (Exception ex)
                 {
-                    result3 = ex.Message;
+                    response = ex.Message;
                 }    
             }
-            return result3;
+            return response;
         }
 
 
@@ -320,8 +320,8 @@ namespace PRITAVEL.VPFR
             {
                 try
                 {
-                    HttpResponseMessage result2 = client.GetAsync(settings.vsdcUrl + "/attention").GetAwaiter().GetResult();
-                    if (result2.StatusCode == HttpStatusCode.OK)
+                    HttpResponseMessage httpResponse = client.GetAsync(settings.vsdcUrl + "/attention").GetAwaiter().GetResult();
+                    if (httpResponse.StatusCode == HttpStatusCode.OK)
                     {
                         return true;
                     }
@@ -361,9 +361,9 @@ namespace PRITAVEL.VPFR
         /// four, joined with dots and cut to 7 characters. The TIN is then the raw data of the
         /// first extension whose OID begins with that prefix and ends in "6".
         /// </summary>
-        private void getTinAndTaxCoreURL(X509Certificate2 x509, out string tin)
+        private void getTin(X509Certificate2 x509, out string tin)
         {
-            string str = "";
+            string oidPrefix = "";
             tin = "";
             try
             {
@@ -375,18 +375,18 @@ namespace PRITAVEL.VPFR
                         continue;
                     }
 
-                    string[] parsedTIN = (extension as X509EnhancedKeyUsageExtension).EnhancedKeyUsages[0].Value.Split('.');
+                    string[] oidParts = (extension as X509EnhancedKeyUsageExtension).EnhancedKeyUsages[0].Value.Split('.');
 
-                    for(int i = 0; i < parsedTIN.Length - 4;i++)
-                        str += parsedTIN[i] + ".";
+                    for(int i = 0; i < oidParts.Length - 4;i++)
+                        oidPrefix += oidParts[i] + ".";
 
                     // Throws if the prefix is shorter than 7 characters; the catch logs this and
                     // tin stays "".
-                    str = str.Substring(0, 7);
+                    oidPrefix = oidPrefix.Substring(0, 7);
 
                     foreach (X509Extension extension2 in x509.Extensions)
                     {
-                        if (extension2.Oid.Value.StartsWith(str) && extension2.Oid.Value.EndsWith("6"))
+                        if (extension2.Oid.Value.StartsWith(oidPrefix) && extension2.Oid.Value.EndsWith("6"))
                         {
                             tin = Encoding.UTF8.GetString(extension2.RawData);
                             break;
