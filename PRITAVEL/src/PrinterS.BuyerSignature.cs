@@ -27,23 +27,12 @@ namespace PRITAVEL
         /// </summary>
         private bool PotpisKupca(dynamic req)
 		{
-			bool result;
-			
 			dynamic invoiceType = req.invoiceType.ToString().ToLower();
 			dynamic transactionType = req.transactionType.ToString().ToLower();
 			
 			// Each field can arrive as a numeric code or a name, so both forms are accepted; a
 			// lowercase input like "Copy" still matches "copy".
-			if ((invoiceType.Equals("2") || invoiceType.Equals("copy")) && (transactionType.Equals("1") || transactionType.Equals("refund")))
-			{
-				result = true;
-			}
-			else
-			{
-				result = false;
-			}
-			
-			return result;
+			return (invoiceType.Equals("2") || invoiceType.Equals("copy")) && (transactionType.Equals("1") || transactionType.Equals("refund"));
 		}
     }
 }

@@ -14,29 +14,29 @@ namespace PRITAVEL
 {
     internal partial class PrinterS
     {
-        private void SaveReceiptAsImg(string v, Bitmap receipt1, Bitmap receipt2, Bitmap receipt3, dynamic req, int printRequestId, string requestId)
+        private void SaveReceiptAsImg(string path, Bitmap receipt1, Bitmap receipt2, Bitmap receipt3, dynamic req, int printRequestId, string requestId)
         {
-            #region KSEF_POTPIS
+            #region NOT_FISCAL_NOTICE
 
-            Bitmap ksefPotpis = null;
-            int paddingKsef = 0;
+            Bitmap notFiscalNotice = null;
+            int noticePadding = 0;
             if (!IsFiskalniRacun(req))
             {
-                Font ksefFont = new Font(fontFamily, 15);
-                ksefPotpis = TextToImage("   OVO NIJE\r\nFISKALNI RACUN", ksefFont);
-                ksefFont.Dispose();
+                Font noticeFont = new Font(fontFamily, 15);
+                notFiscalNotice = TextToImage("   OVO NIJE\r\nFISKALNI RACUN", noticeFont);
+                noticeFont.Dispose();
                 // Overlaps the notice by 25 pixels with what follows, so only its height beyond 25
                 // pushes the later sections down.
-                paddingKsef = ksefPotpis.Height - 25;
+                noticePadding = notFiscalNotice.Height - 25;
             }
 
-            #endregion KSEF_POTPIS
+            #endregion NOT_FISCAL_NOTICE
 
             // Height is the first section, plus the second section at 0.45 of its height, plus the
             // third section and the notice padding, minus 15. The second section is drawn at only
             // 0.4, so the extra 0.05 leaves blank space. For example, receipt2 of height 500 takes
             // 250 rows here but only 200 are drawn.
-            Bitmap finalImage = new Bitmap(receipt1.Width, receipt1.Height + (int)(receipt2.Height * 0.45f) + receipt3.Height + paddingKsef - (15));
+            Bitmap finalImage = new Bitmap(receipt1.Width, receipt1.Height + (int)(receipt2.Height * 0.45f) + receipt3.Height + noticePadding - 15);
 
             using (Graphics g = Graphics.FromImage(finalImage))
             {
@@ -50,21 +50,21 @@ namespace PRITAVEL
                 {
                     // Centred horizontally and started 15 pixels above the bottom of the first
                     // section, overlapping its last rows.
-                    g.DrawImage(ksefPotpis, (receipt1.Width - ksefPotpis.Width) / 2, receipt1.Height - (15));
+                    g.DrawImage(notFiscalNotice, (receipt1.Width - notFiscalNotice.Width) / 2, receipt1.Height - 15);
                 }
 
                 // The second section is scaled to 0.4 of its size and centred, then shifted 3
                 // pixels left. It starts 12 pixels above the end of the first section plus any
                 // notice padding.
-                g.DrawImage(receipt2, (receipt1.Width - (receipt2.Width * 0.4f)) / 2 - (3), receipt1.Height - 12 + paddingKsef, receipt2.Width * 0.4f, receipt2.Height * 0.4f);
+                g.DrawImage(receipt2, (receipt1.Width - (receipt2.Width * 0.4f)) / 2 - 3, receipt1.Height - 12 + noticePadding, receipt2.Width * 0.4f, receipt2.Height * 0.4f);
                 // Its top must match the bottom of the 0.4-scaled second section, or the sections
                 // overlap or leave a gap.
-                g.DrawImage(receipt3, 0, (receipt1.Height) + (receipt2.Height * 0.4f) - (12) + paddingKsef, receipt3.Width, receipt3.Height);
+                g.DrawImage(receipt3, 0, receipt1.Height + receipt2.Height * 0.4f - 12 + noticePadding, receipt3.Width, receipt3.Height);
             }
 
-            finalImage.Save(v, ImageFormat.Png);
+            finalImage.Save(path, ImageFormat.Png);
             finalImage.Dispose();
-            ksefPotpis?.Dispose();
+            notFiscalNotice?.Dispose();
         }
 
         /// <summary>
@@ -76,8 +76,8 @@ namespace PRITAVEL
             float inchX = mmX / 25.4f;
             float inchY = mmY / 25.4f;
 
-            float dpiX = (float)bpm.Width / inchX;
-            float dpiY = (float)bpm.Height / inchY;
+            float dpiX = bpm.Width / inchX;
+            float dpiY = bpm.Height / inchY;
 
             bpm.SetResolution(dpiX, dpiY);
         }

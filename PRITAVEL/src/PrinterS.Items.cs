@@ -23,7 +23,7 @@ namespace PRITAVEL
 
             Algs aa = Algs.Instance;
 
-            dynamic bruttoIznos, kolicina, message, cena, kolicinaTekst, cenaTekst, kolLen, cenaLen;
+            dynamic bruttoIznos, kolicina, ukupnoTekst, cena, kolicinaTekst, cenaTekst, kolLen, cenaLen;
             ukupnaCena = 0;
             string ime;
             int imLen;
@@ -68,11 +68,11 @@ namespace PRITAVEL
 
                 kolicinaTekst = aa.FormatFloatDecimals(kolicina);
                 cenaTekst = aa.FormatFloatDecimals(cena);
-                message = aa.FormatFloatDecimals(bruttoIznos);
+                ukupnoTekst = aa.FormatFloatDecimals(bruttoIznos);
 
                 imLen = ime.Length;
-                kolLen = aa.FormatFloatDecimals(kolicina).Length;
-                cenaLen = aa.FormatFloatDecimals(cena).Length;
+                kolLen = kolicinaTekst.Length;
+                cenaLen = cenaTekst.Length;
 
                 noviRed = true;
 
@@ -80,22 +80,22 @@ namespace PRITAVEL
                 // characters keeps the quantity on its own line.
                 if (imLen > 10)
                 {
-                    List<string> ata = SingleLineStringToMultilineNoSpaceList(ime);
+                    List<string> imeRedovi = SingleLineStringToMultilineNoSpaceList(ime);
 
-                    for (int ib=0; ib< ata.Count -1; ib++)
+                    for (int ib=0; ib< imeRedovi.Count -1; ib++)
                     {
-                        sb.AppendLine(ata[ib]);
+                        sb.AppendLine(imeRedovi[ib]);
                     }
 
-                    if (ata[ata.Count - 1].Length > 10)
+                    if (imeRedovi[imeRedovi.Count - 1].Length > 10)
                     {
-                        sb.AppendLine(ata[ata.Count - 1]);
+                        sb.AppendLine(imeRedovi[imeRedovi.Count - 1]);
                     }
                     else
                     {
                         noviRed = false;
                         // Padding to 11 characters fixes the column where the quantity starts.
-                        sb.Append(FR(ata[ata.Count - 1], "", 11, 0));
+                        sb.Append(FR(imeRedovi[imeRedovi.Count - 1], "", 11, 0));
                     }
                 }
                 else
@@ -150,14 +150,14 @@ namespace PRITAVEL
 
                 // A total longer than 6 characters, or a wide price before it, goes on its own
                 // line through FL.
-                if (noviRed || message.Length > 6)
+                if (noviRed || ukupnoTekst.Length > 6)
                 {
                     sb.AppendLine("\r\n");
-                    sb.AppendLine(FL(message));
+                    sb.AppendLine(FL(ukupnoTekst));
                 }
                 else
                 {
-                    sb.AppendLine(message);
+                    sb.AppendLine(ukupnoTekst);
                 }
 
                 sb.AppendLine("\r\n");

@@ -13,8 +13,6 @@ namespace PRITAVEL
     {
         private string GetJurnal_KrajFiskalnogRacunaLinija(dynamic req)
         {
-            // transactionType is read but never used to pick the closing line.
-            var transactionType = req.transactionType.ToString().ToLower();
             if (IsFiskalniRacun(req))
             {
                 return FillToEnd("КРАЈ ФИСКАЛНОГ РАЧУНА", '=');

@@ -13,15 +13,10 @@ namespace PRITAVEL
             bool foundSpace = false;
             int lastSpace = line.Length - 1;
 
-            String returnString = line;
             // Lines that already fit are returned as they are, with no trailing newline and no
             // padding.
             if (line.Length <= CHARS_PER_LINE)
-                return returnString;
-
-            s = new StringBuilder();
-            maxLen = false;
-            foundSpace = false;
+                return line;
 
             while (maxLen == false)
             {
@@ -84,7 +79,6 @@ namespace PRITAVEL
             if (line.Length <= CHARS_PER_LINE)
                 return line;
 
-            s = new StringBuilder();
             while (line.Length > CHARS_PER_LINE)
             {
                 // Trimming can leave a chunk shorter than the width. Trimming the rest makes the

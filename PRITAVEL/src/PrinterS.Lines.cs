@@ -13,13 +13,10 @@ namespace PRITAVEL
         /// </summary>
         private bool ShowOpcionoPoljeKupca(dynamic req)
         {
-
             dynamic invoiceType = req.invoiceType.ToString().ToLower();
             dynamic transactionType = req.transactionType.ToString().ToLower();
 
-            if ((invoiceType.Equals("0") || invoiceType.Equals("normal")) && (transactionType.Equals("0") || transactionType.Equals("sale"))) { return true; }
-            else { return false; }
-
+            return (invoiceType.Equals("0") || invoiceType.Equals("normal")) && (transactionType.Equals("0") || transactionType.Equals("sale"));
         }
 
         private string GetSeparatorLine(char ch)

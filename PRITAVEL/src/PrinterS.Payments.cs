@@ -18,50 +18,49 @@ namespace PRITAVEL
             for (int l = 0; l < req.payment.Count; l++)
             {
                 dynamic payment = req.payment[l];
-                dynamic paymentType = req.payment[l].paymentType;
                 // Payment type may arrive as a name or as a numeric code, so both forms are
                 // compared after lowercasing, for example "Card" and "2" both print the card line.
-                string text = ((object)paymentType).ToString().ToLower();
+                string text = payment.paymentType.ToString().ToLower();
 
-                float lgJopa = (float)payment.amount;
+                float iznos = (float)payment.amount;
                 // Every amount is summed before the type is checked, so cash amounts of zero or
                 // below, and unknown types, still count toward the total even though they print no
                 // line.
-                ukupnoPlaceno += lgJopa;
+                ukupnoPlaceno += iznos;
 
                 if (text.Equals("cash") || text.Equals("1"))
                 {
-                    if (lgJopa > 0)
+                    if (iznos > 0)
                     {
-                        sb.AppendLine(FR("Готовина: ", a.FormatFloatDecimals(lgJopa), CHARS_PER_LINE, language));
+                        sb.AppendLine(FR("Готовина: ", a.FormatFloatDecimals(iznos), CHARS_PER_LINE, language));
                     }
                 }
                 else if (text.Equals("card") || text.Equals("2"))
                 {
-                    sb.AppendLine(FR("Картица: ", a.FormatFloatDecimals(lgJopa), CHARS_PER_LINE, language));
+                    sb.AppendLine(FR("Картица: ", a.FormatFloatDecimals(iznos), CHARS_PER_LINE, language));
                 }
                 else if (text.Equals("check") || text.Equals("3"))
                 {
-                    sb.AppendLine(FR("Чек: ", a.FormatFloatDecimals(lgJopa), CHARS_PER_LINE, language));
+                    sb.AppendLine(FR("Чек: ", a.FormatFloatDecimals(iznos), CHARS_PER_LINE, language));
                 }
                 else if (text.Equals("voucher") || text.Equals("5"))
                 {
-                    sb.AppendLine(FR("Ваучер: ", a.FormatFloatDecimals(lgJopa), CHARS_PER_LINE, language));
+                    sb.AppendLine(FR("Ваучер: ", a.FormatFloatDecimals(iznos), CHARS_PER_LINE, language));
                 }
                 else if (text.Equals("wiretransfer") || text.Equals("4"))
                 {
-                    sb.AppendLine(FR("Пренос на рачун: ", a.FormatFloatDecimals(lgJopa), CHARS_PER_LINE, language));
+                    sb.AppendLine(FR("Пренос на рачун: ", a.FormatFloatDecimals(iznos), CHARS_PER_LINE, language));
                 }
                 else if (text.Equals("mobilemoney") || text.Equals("6"))
                 {
-                    sb.AppendLine(FR("Инстант плаћање: ", a.FormatFloatDecimals(lgJopa), CHARS_PER_LINE, language));
+                    sb.AppendLine(FR("Инстант плаћање: ", a.FormatFloatDecimals(iznos), CHARS_PER_LINE, language));
                 }
                 else if (text.Equals("other") || text.Equals("0"))
                 {
                     // The label and the amount go on separate lines here, with the amount aligned
                     // by FL instead of FR.
                     sb.AppendLine(FR("Друго безготовинско плаћање:", "", CHARS_PER_LINE, language));
-                    sb.AppendLine(FL(a.FormatFloatDecimals(lgJopa), CHARS_PER_LINE, language));
+                    sb.AppendLine(FL(a.FormatFloatDecimals(iznos), CHARS_PER_LINE, language));
                 }
             }
 

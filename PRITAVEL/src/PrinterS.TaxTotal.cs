@@ -14,7 +14,7 @@ namespace PRITAVEL
             {
                 // Each amount goes through ToString then float.Parse, so parsing follows the
                 // current thread culture.
-                total += (float)float.Parse(invoice.taxItems[i].amount.ToString());
+                total += float.Parse(invoice.taxItems[i].amount.ToString());
             }
 
             return total;

@@ -64,7 +64,7 @@ namespace PRITAVEL
                 p.PrintController = printController;
                 string requestID = respJO.signedBy.ToString() + "-" + respJO.totalCounter;
 
-                bool FINKASP = PotpisKupca(req);
+                bool potpisKupca = PotpisKupca(req);
 
                 // RemoveEmptyEntries drops blank lines, so "\r\n" pairs do not make empty rows.
                 string[] receipt = GenerateJurnal(respJO, req, advanceDT, language, advancePaid, advanceTax, artikli).Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
@@ -81,7 +81,7 @@ namespace PRITAVEL
 
                 string receipt3 = "";
                 // The signature line goes above the final journal line, below the QR code.
-                if (FINKASP)
+                if (potpisKupca)
                     receipt3 = (FillToEnd("Потпис купца:______________", ' ') + "\r\n" + receipt[receipt.Length - 1]); // preostali deo
                 else
                     receipt3 = receipt[receipt.Length - 1];
