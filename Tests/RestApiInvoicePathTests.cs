@@ -75,7 +75,7 @@ namespace ESIR.Tests
         {
             string requestId = "req-" + Guid.NewGuid().ToString("N");
             // No cashier in the request: the selected one signs.
-            DatabaseSQLiteS.Ins.currentCahsier = "Mika";
+            DatabaseSQLiteS.Ins.currentCashier = "Mika";
             string invoice = "{\"invoiceType\":\"Normal\",\"transactionType\":\"Sale\",\"items\":[{\"name\":\"Hleb\",\"quantity\":2,\"unitPrice\":60," +
                 "\"labels\":[\"Ђ\"],\"totalAmount\":120}],\"payment\":[{\"amount\":120,\"paymentType\":\"Cash\"}]}";
 

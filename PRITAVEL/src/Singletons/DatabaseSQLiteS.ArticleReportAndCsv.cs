@@ -49,15 +49,15 @@ namespace PRITAVEL.Singletons
             result.AppendLine("NAZIV         Kol.      Cena      PROMET");
             result.AppendLine("----------------------------------------");
 
-           float ukupano = 0;
+           float ukupnoSvega = 0;
 
             for (int t = 0; t < artikli.Count; t++)
             {
                 // Each DISTINCT (name, price, tariff, izlaz) row is re-queried within the same day.
                 // The float values are bound as parameters, so they match the stored values exactly
                 // under any culture.
-                string ddd = "select s.poreska_tarifa, s.izlaz, s.prod_cena from racun_s s inner join racun_z z on z.pfr_broj_racuna = s.pfr_broj_racuna where(z.pfr_vrsta_racuna = 'NORMAL' or z.pfr_vrsta_racuna = 'ADVANCE') and naziv_robe = @naziv and prod_cena = @cena and poreska_tarifa = @tarifa and izlaz = @izlaz and z.pfr_datum like @dan;";
-                var sqlite2 = new SQLiteCommand(ddd, sqlite_conn);
+                string upit = "select s.poreska_tarifa, s.izlaz, s.prod_cena from racun_s s inner join racun_z z on z.pfr_broj_racuna = s.pfr_broj_racuna where(z.pfr_vrsta_racuna = 'NORMAL' or z.pfr_vrsta_racuna = 'ADVANCE') and naziv_robe = @naziv and prod_cena = @cena and poreska_tarifa = @tarifa and izlaz = @izlaz and z.pfr_datum like @dan;";
+                var sqlite2 = new SQLiteCommand(upit, sqlite_conn);
                 sqlite2.Parameters.AddWithValue("@naziv", artikli[t]);
                 sqlite2.Parameters.AddWithValue("@tarifa", porezi[t]);
                 sqlite2.Parameters.AddWithValue("@cena", cene[t]);
@@ -65,80 +65,76 @@ namespace PRITAVEL.Singletons
                 sqlite2.Parameters.AddWithValue("@dan", forDay + "%");
                 SQLiteDataReader sqlResult2 = sqlite2.ExecuteReader();
 
-                string restart = artikli[t] + "(";
+                string naziv = artikli[t] + "(";
                 
                     float ukupno = 0, kolicinaUK = 0;
 
-                    List<string> poresiPoArtiklu = new List<string>();
+                    List<string> poreziPoArtiklu = new List<string>();
                     
                     while (sqlResult2.Read())
                     {
-                        var po = sqlResult2.GetString(0);
-                        var ki = sqlResult2.GetFloat(1);
-                        var ce = sqlResult2.GetFloat(2);
+                        var tarife = sqlResult2.GetString(0);
+                        var izlaz = sqlResult2.GetFloat(1);
+                        var cena = sqlResult2.GetFloat(2);
 
                         // Each character of the tariff string is taken as one tax label, and
                         // labels are collected once per item in order of first appearance. For
                         // example "AB" then "B" gives A, B.
-                        for (int i = 0; i < po.Length; i++)
+                        for (int i = 0; i < tarife.Length; i++)
                         {
-                            var p = po[i];
+                            var p = tarife[i];
 
-                            if (!poresiPoArtiklu.Contains(p.ToString()))
-                                poresiPoArtiklu.Add(p.ToString());
+                            if (!poreziPoArtiklu.Contains(p.ToString()))
+                                poreziPoArtiklu.Add(p.ToString());
                         }
 
-                        ukupno += ki;
+                        ukupno += izlaz;
                         // izlaz is treated as line turnover and prod_cena as unit price, so
                         // quantity is izlaz / price. Example: izlaz 300 at price 150 adds 2 to the
                         // quantity. A zero price gives infinity or NaN here.
-                        kolicinaUK += ki / ce;
+                        kolicinaUK += izlaz / cena;
                     }
                     sqlResult2.Close();
                     sqlite2.Dispose();
 
-                    int uk = 0;
-
-                    for (int p = 0; p < poresiPoArtiklu.Count; p++)
+                    for (int p = 0; p < poreziPoArtiklu.Count; p++)
                     {
-                        restart += poresiPoArtiklu[p];
+                        naziv += poreziPoArtiklu[p];
 
-                        if (uk < (poresiPoArtiklu.Count - 1))
-                            restart += ",";
-
-                        uk++;
+                        if (p < (poreziPoArtiklu.Count - 1))
+                            naziv += ",";
                     }
 
-                    restart += ")";
+                    naziv += ")";
 
                     // Tax is added on top of the summed izlaz, so PROMET and the grand total
                     // include tax while quantity stays as computed above.
-                    ukupno += TaxRatesS.Ins.calcPorez(ukupno, kolicinaUK, poresiPoArtiklu);
-                    ukupano += ukupno;
+                    ukupno += TaxRatesS.Ins.calcPorez(ukupno, kolicinaUK, poreziPoArtiklu);
+                    ukupnoSvega += ukupno;
 
                 // Names whose label with its tariff suffix is longer than 14 characters no longer
                 // fit in the NAZIV column. They are printed on their own lines in 40-character
                 // chunks, and the numbers follow on a separate line indented by 14 spaces.
-                if (restart.Length > 14)
+                if (naziv.Length > 14)
                 {
-                    while (restart.Length > 40)
+                    while (naziv.Length > 40)
                     {
-                        result.AppendLine(FR(restart.Substring(0, restart.Length >= 40 ? 40 : restart.Length), "", 40));
-                        restart = restart.Substring(40, restart.Length - 40);
+                        result.AppendLine(FR(naziv.Substring(0, naziv.Length >= 40 ? 40 : naziv.Length), "", 40));
+                        naziv = naziv.Substring(40, naziv.Length - 40);
                     }
 
-                    if (restart.Length > 0)
-                        result.AppendLine(FR(restart, "", 40));
+                    if (naziv.Length > 0)
+                        result.AppendLine(FR(naziv, "", 40));
 
                     // The nested FR calls right-align quantity ending at column 18, price ending
                     // at 28, and PROMET ending at 40, matching the header above.
                     result.AppendLine(FR(FR(FR("              ", FF(kolicinaUK), 18), FF(cene[t]), 28), FF(ukupno), 40));
                 }
                 else
-                    result.AppendLine(FR(FR(FR(restart, FF(kolicinaUK), 18), FF(cene[t]), 28), FF(ukupno), 40));
+                    result.AppendLine(FR(FR(FR(naziv, FF(kolicinaUK), 18), FF(cene[t]), 28), FF(ukupno), 40));
             }
             result.AppendLine("----------------------------------------");
-            result.AppendLine(FR("Ukupno:", FF(ukupano), 40));
+            result.AppendLine(FR("Ukupno:", FF(ukupnoSvega), 40));
             result.AppendLine("========================================");
 
             result.AppendLine("=============KRAJ IZVESTAJA=============");
@@ -179,7 +175,7 @@ namespace PRITAVEL.Singletons
             string sql = "";
 
             // As in GetCSVOne, code 9 drops the transaction-type filter.
-            GetTip(tipRacuna, tipTransakcije, out string a, out string b);
+            GetTip(tipRacuna, tipTransakcije, out string vrstaRacuna, out string vrstaTransakcije);
             if (tipTransakcije == 9)
             {
                 // The missing second and third tax slots become '' and 0 through ifnull, which
@@ -193,9 +189,9 @@ namespace PRITAVEL.Singletons
             }
 
             var cmd = new SQLiteCommand(sql, sqlite_conn);
-            cmd.Parameters.AddWithValue("@vrstaRacuna", a);
+            cmd.Parameters.AddWithValue("@vrstaRacuna", vrstaRacuna);
             if (tipTransakcije != 9)
-                cmd.Parameters.AddWithValue("@vrstaTransakcije", b);
+                cmd.Parameters.AddWithValue("@vrstaTransakcije", vrstaTransakcije);
             cmd.Parameters.AddWithValue("@odDatuma", odDatuma);
             cmd.Parameters.AddWithValue("@doDatuma", doDatuma);
             var sqlite = cmd.ExecuteReader();
@@ -284,7 +280,7 @@ namespace PRITAVEL.Singletons
 
         public string GetCSVOne(int tipRacuna, int tipTransakcije, string odDatuma, string doDatuma)
         {
-            GetTip(tipRacuna, tipTransakcije, out string a, out string b);
+            GetTip(tipRacuna, tipTransakcije, out string vrstaRacuna, out string vrstaTransakcije);
 
 
             // One row a receipt, so each receipt's payment amounts count once.
@@ -297,9 +293,9 @@ namespace PRITAVEL.Singletons
 
 
             var cmd = new SQLiteCommand(sql, sqlite_conn);
-            cmd.Parameters.AddWithValue("@vrstaRacuna", a);
+            cmd.Parameters.AddWithValue("@vrstaRacuna", vrstaRacuna);
             if (tipTransakcije != 9)
-                cmd.Parameters.AddWithValue("@vrstaTransakcije", b);
+                cmd.Parameters.AddWithValue("@vrstaTransakcije", vrstaTransakcije);
             cmd.Parameters.AddWithValue("@odDatuma", odDatuma);
             cmd.Parameters.AddWithValue("@doDatuma", doDatuma);
             var sqlite = cmd.ExecuteReader();
@@ -310,17 +306,17 @@ namespace PRITAVEL.Singletons
 
             while (sqlite.Read())
             {
-                float ieke = sqlite.GetFloat(0);
-                float kesi = sqlite.GetFloat(1);
-                float kartici = sqlite.GetFloat(2);
+                float cek = sqlite.GetFloat(0);
+                float kes = sqlite.GetFloat(1);
+                float kartica = sqlite.GetFloat(2);
                 float mobilni = sqlite.GetFloat(3);
                 float ostalo = sqlite.GetFloat(4);
                 float vaucer = sqlite.GetFloat(5);
                 float virman = sqlite.GetFloat(6);
 
-                CSVOneHelper(csv, "Ček", ieke);
-                CSVOneHelper(csv, "Keš", kesi);
-                CSVOneHelper(csv, "Kartica", kartici);
+                CSVOneHelper(csv, "Ček", cek);
+                CSVOneHelper(csv, "Keš", kes);
+                CSVOneHelper(csv, "Kartica", kartica);
                 CSVOneHelper(csv, "Mobilni novac", mobilni);
                 CSVOneHelper(csv, "Ostalo", ostalo);
                 CSVOneHelper(csv, "Vaučer", vaucer);

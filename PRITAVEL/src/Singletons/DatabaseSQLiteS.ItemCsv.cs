@@ -18,20 +18,17 @@ namespace PRITAVEL.Singletons
         {
             string ceoUpit = "";
 
-            string tipRacuna2 = "";
-            string tipTransakcije2 = "";
-
-            GetTip(tipRacuna, tipTransakcije, out tipRacuna2, out tipTransakcije2);
+            GetTip(tipRacuna, tipTransakcije, out string vrstaRacuna, out string vrstaTransakcije);
 
             if(tipTransakcije != 9)
             {
                 // As in GetCSVOne, the transaction type is filtered unless tipTransakcije is 9,
                 // which exports every transaction type.
-                ceoUpit = "SELECT s.gtin, s.naziv_robe, s.izlaz/s.prod_cena as kolicina, s.prod_cena FROM racun_z z INNER JOIN racun_s s on z.pfr_broj_racuna = s.pfr_broj_racuna WHERE z.pfr_vrsta_racuna = '" + tipRacuna2 + "' and z.pfr_vrsta_transakcije = '" + tipTransakcije2 + "' and z.pfr_datum >= @odDatuma and z.pfr_datum <= @doDatuma;";
+                ceoUpit = "SELECT s.gtin, s.naziv_robe, s.izlaz/s.prod_cena as kolicina, s.prod_cena FROM racun_z z INNER JOIN racun_s s on z.pfr_broj_racuna = s.pfr_broj_racuna WHERE z.pfr_vrsta_racuna = '" + vrstaRacuna + "' and z.pfr_vrsta_transakcije = '" + vrstaTransakcije + "' and z.pfr_datum >= @odDatuma and z.pfr_datum <= @doDatuma;";
             }
             else
             {
-                ceoUpit = "SELECT s.gtin, s.naziv_robe, s.izlaz/s.prod_cena as kolicina, s.prod_cena FROM racun_z z INNER JOIN racun_s s on z.pfr_broj_racuna = s.pfr_broj_racuna WHERE z.pfr_vrsta_racuna = '" + tipRacuna2 + "' and z.pfr_datum >= @odDatuma and z.pfr_datum <= @doDatuma;";
+                ceoUpit = "SELECT s.gtin, s.naziv_robe, s.izlaz/s.prod_cena as kolicina, s.prod_cena FROM racun_z z INNER JOIN racun_s s on z.pfr_broj_racuna = s.pfr_broj_racuna WHERE z.pfr_vrsta_racuna = '" + vrstaRacuna + "' and z.pfr_datum >= @odDatuma and z.pfr_datum <= @doDatuma;";
             }
 
             // The dates are bound as parameters and compared as stored, so both bounds are

@@ -90,7 +90,7 @@ namespace PRITAVEL.Singletons
             using SQLiteDataReader reader = selectCmd.ExecuteReader();
             if (reader.Read())
             {
-                currentCahsier = reader.GetString(1);
+                currentCashier = reader.GetString(1);
                 return true;
             }
             return false;

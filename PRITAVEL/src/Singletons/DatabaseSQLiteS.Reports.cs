@@ -42,7 +42,7 @@ namespace PRITAVEL.Singletons
             float vaucer = 0f;
             float mobilniNovac = 0f;
             float ostalo = 0f;
-            List<Porez> promerPoTarifama = new List<Porez>();
+            List<Porez> prometPoTarifama = new List<Porez>();
             List<Kasir> promet_po_kasirima = new List<Kasir>();
             while (sqlite_reader.Read())
             {
@@ -98,8 +98,8 @@ namespace PRITAVEL.Singletons
                 if (t1.Length > 0)
                 {
                     Porez porez1;
-                    if ((porez1 = GetPorezFromListByTarifa(promerPoTarifama, t1)) == null)
-                        promerPoTarifama.Add(new Porez(t1, p1, iznosP1));
+                    if ((porez1 = GetPorezFromListByTarifa(prometPoTarifama, t1)) == null)
+                        prometPoTarifama.Add(new Porez(t1, p1, iznosP1));
                     else
                         porez1.promet += iznosP1;
                 }
@@ -107,8 +107,8 @@ namespace PRITAVEL.Singletons
                 if (t2.Length > 0)
                 {
                     Porez porez2;
-                    if ((porez2 = GetPorezFromListByTarifa(promerPoTarifama, t2)) == null)
-                        promerPoTarifama.Add(new Porez(t2, p2, iznosP2));
+                    if ((porez2 = GetPorezFromListByTarifa(prometPoTarifama, t2)) == null)
+                        prometPoTarifama.Add(new Porez(t2, p2, iznosP2));
                     else
                         porez2.promet += iznosP2;
                 }
@@ -116,8 +116,8 @@ namespace PRITAVEL.Singletons
                 if (t3.Length > 0)
                 {
                     Porez porez3;
-                    if ((porez3 = GetPorezFromListByTarifa(promerPoTarifama, t3)) == null)
-                        promerPoTarifama.Add(new Porez(t3, p3, iznosP3));
+                    if ((porez3 = GetPorezFromListByTarifa(prometPoTarifama, t3)) == null)
+                        prometPoTarifama.Add(new Porez(t3, p3, iznosP3));
                     else
                         porez3.promet += iznosP3;
                 }
@@ -162,9 +162,9 @@ namespace PRITAVEL.Singletons
             sb.AppendLine("----------------------------------------");
             float ukupnaCena = 0f;
             int br2 = 0;
-            while(br2 < promerPoTarifama.Count)
+            while(br2 < prometPoTarifama.Count)
             {
-                Porez porez = promerPoTarifama[br2];
+                Porez porez = prometPoTarifama[br2];
                 // The inner FR pads the label and rate into a 21-character column, and the outer
                 // one right-aligns the amount to a width of 40.
                 sb.AppendLine(FR(FR(porez.name_label, FP(porez.stopa) + "%", 21), FF(porez.promet), 40));

@@ -20,7 +20,7 @@ namespace PRITAVEL.Singletons
         private const string DB_NAME = "database.db";
 
         [JsonIgnore]
-        public string currentCahsier = ""; // bolje da se ovde nalazi nego da se alocira za svaki ispis
+        public string currentCashier = ""; // bolje da se ovde nalazi nego da se alocira za svaki ispis
 
         public DateTime poslednjiPresek;
 
@@ -79,8 +79,8 @@ namespace PRITAVEL.Singletons
                 catch (Exception) { }
             }
 
-            string appD = FileS.GetAppBaseDir() + "\\data\\database.db";
-            string cs = $"Data Source={appD}";
+            string dbPath = FileS.GetAppBaseDir() + "\\data\\" + DB_NAME;
+            string cs = $"Data Source={dbPath}";
 
             // The connection stays open in this field and every command below reuses it, so Init
             // must run before anything that queries the database.

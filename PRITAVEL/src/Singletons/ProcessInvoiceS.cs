@@ -51,7 +51,7 @@ namespace PRITAVEL.Singletons
                 dynamic req = JsonConvert.DeserializeObject(posRequest, new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
                 if (req.cashier == null || req.cashier.ToString().Length == 0)
                 {
-                    req.cashier = DatabaseSQLiteS.Ins.currentCahsier;
+                    req.cashier = DatabaseSQLiteS.Ins.currentCashier;
                     posRequest = JsonConvert.SerializeObject(req);
                 }
 
