@@ -70,13 +70,8 @@ namespace PRITAVEL.Singletons
                     var fl = FileS.GetAppBaseDir() + "\\data\\taxrates_bak.json";
                     if (System.IO.File.Exists(fl))
                     {
-                        ret = true;
-
                         var fileContents = FileS.ReadAllText(fl);
                         currentTaxRate = JsonConvert.DeserializeObject<TaxRate>(fileContents);
-                        if (currentTaxRate.taxCategories.Count > 0)
-                        {
-                        }
                     }
 
                 }
@@ -92,9 +87,7 @@ namespace PRITAVEL.Singletons
             get
             {
                 // This stays false until one of the files has loaded or a refresh has succeeded.
-                if(currentTaxRate != null)
-                    return true;
-                return false;
+                return currentTaxRate != null;
             }
         }
 
@@ -167,8 +160,7 @@ namespace PRITAVEL.Singletons
             List<float> taxOnNetRates = new List<float>();
             List<int> cats = new List<int>();
             
-            int i = 0;
-            for (; i < labels.Count; i++)
+            for (int i = 0; i < labels.Count; i++)
             {
                 cats.Add(currentTaxRate.GetTaxCategoryForLabel(labels[i]).categoryType);
                 taxOnNetRates.Add(currentTaxRate.GetTaxRateSubForLabel(labels[i]).rate);
@@ -176,35 +168,34 @@ namespace PRITAVEL.Singletons
 
             // Order matters: the fixed taxes must be deducted before the type 1 tax, and both
             // before the type 0 shares, so the lists are sorted by descending category type first.
-            sort_andTaxOnNetRatesSub(labels, taxOnNetRates, cats, out float taxOnNetRatesSum);
+            sortAndSumTaxOnNetRates(labels, taxOnNetRates, cats, out float taxOnNetRatesSum);
 
             float fixedTaxSum = 0;
             float finalPDV_amount = 0;
-            float MPczm_pdvCalcRez = 0;
+            float labelTax = 0;
             float porez_pdvPoSvakojTaksi = 0;
 
             for (int j = 0; j < labels.Count; j++)
             {
-                var currentTaxCategory = labels[j];
                 var pdvTaxPercentage = taxOnNetRates[j];
 
                 var categoryType = cats[j];
 
                 if (categoryType == 2)
                 {
-                    MPczm_pdvCalcRez = pdvTaxPercentage * kolicina;
-                    fixedTaxSum += MPczm_pdvCalcRez;
+                    labelTax = pdvTaxPercentage * kolicina;
+                    fixedTaxSum += labelTax;
                 }
                 else if (categoryType == 1)
                 {
                     // This extracts a 2% tax already contained in the amount: 102 * 2 / 102 = 2.
-                    MPczm_pdvCalcRez = (iznos - fixedTaxSum) * 2f / 102f;
-                    porez_pdvPoSvakojTaksi += MPczm_pdvCalcRez;
+                    labelTax = (iznos - fixedTaxSum) * 2f / 102f;
+                    porez_pdvPoSvakojTaksi += labelTax;
                 }
                 else
-                    MPczm_pdvCalcRez = (iznos - fixedTaxSum - porez_pdvPoSvakojTaksi) * pdvTaxPercentage / (100 + taxOnNetRatesSum);
+                    labelTax = (iznos - fixedTaxSum - porez_pdvPoSvakojTaksi) * pdvTaxPercentage / (100 + taxOnNetRatesSum);
 
-                finalPDV_amount += MPczm_pdvCalcRez;
+                finalPDV_amount += labelTax;
             }
             return finalPDV_amount;
         }
@@ -213,13 +204,12 @@ namespace PRITAVEL.Singletons
         /// step. It reorders the caller's labels list in place and stops after the first pass with
         /// no swap.
         /// </summary>
-        private void sort_andTaxOnNetRatesSub(List <string> labels, List <float> rates, List <int> cats, out float taxOnNetRatesSum)
+        private void sortAndSumTaxOnNetRates(List <string> labels, List <float> rates, List <int> cats, out float taxOnNetRatesSum)
         {
             for (int j = 1; j < labels.Count; j++)
             {
-                bool brojacSortiranjaTaksi = false;
-                int k;
-                for (k = 1; k < labels.Count; k++)
+                bool zamenjeno = false;
+                for (int k = 1; k < labels.Count; k++)
                 {
                     if (cats[k] > cats[k - 1])
                     {
@@ -235,10 +225,10 @@ namespace PRITAVEL.Singletons
                         rates[k] = rates[k - 1];
                         rates[k - 1] = vrijednostTaksiTmp;
 
-                        brojacSortiranjaTaksi = true;
+                        zamenjeno = true;
                     }
                 }
-                if (!brojacSortiranjaTaksi)
+                if (!zamenjeno)
                 {
                     break;
                 }
@@ -247,8 +237,7 @@ namespace PRITAVEL.Singletons
             // Only type 0 rates are summed, because they alone are percentages of the same net
             // base.
             taxOnNetRatesSum = 0;
-            int l = 0;
-            for (; l < labels.Count; l++)
+            for (int l = 0; l < labels.Count; l++)
             {
                 if (cats[l] == 0)
                     taxOnNetRatesSum += rates[l];
