@@ -80,7 +80,7 @@ namespace PRITAVEL
             bool result = false;
             try
             {
-                var attention = client.GetAsync(SettingsS.Ins.lpfrIP+"/attention").GetAwaiter().GetResult();
+                client.GetAsync(SettingsS.Ins.lpfrIP+"/attention").GetAwaiter().GetResult();
                 LPFR_CONNECTED = true;
                 result = true;
             }

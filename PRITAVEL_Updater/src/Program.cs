@@ -137,9 +137,8 @@ namespace PRITAVEL_Updater
             try
             {
                 Process p = new Process();
-                string argument = "selfStart";
                 p.StartInfo.FileName = AppDomain.CurrentDomain.BaseDirectory + "\\BRIRIRIO-ESIR.exe";
-                p.StartInfo.Arguments = argument;
+                p.StartInfo.Arguments = "selfStart";
                 p.Start();
             }
             catch (Exception)

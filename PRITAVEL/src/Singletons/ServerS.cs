@@ -126,9 +126,7 @@ namespace PRITAVEL.Singletons
                 {
                     SendLogsToServer();
 
-                    if(ct.WaitHandle.WaitOne(TimeSpan.FromHours(1))){
-
-                    }
+                    ct.WaitHandle.WaitOne(TimeSpan.FromHours(1));
                 }
             });
 
@@ -142,10 +140,7 @@ namespace PRITAVEL.Singletons
 
                     var ct = clientDataThreadToken.Token;
 
-                    if (ct.WaitHandle.WaitOne(TimeSpan.FromSeconds(120)))
-                    {                        
-                        
-                    }
+                    ct.WaitHandle.WaitOne(TimeSpan.FromSeconds(120));
                 }
             });
 
@@ -173,17 +168,11 @@ namespace PRITAVEL.Singletons
                     var time = DateTime.Now;
 
                     if (time.Hour == 2 && time.Minute > 40)
-                    {                     
-                        if (time.Hour < 4)
-                        {
-                            CheckForUpdateAndUpdate();
-                        }
-                    }
-
-                    if (ct.WaitHandle.WaitOne(TimeSpan.FromMinutes(5)))
                     {
-
+                        CheckForUpdateAndUpdate();
                     }
+
+                    ct.WaitHandle.WaitOne(TimeSpan.FromMinutes(5));
                 }
             });
 
@@ -274,11 +263,9 @@ namespace PRITAVEL.Singletons
 
         private void BeginUpdate(string ts)
         {
-            string arguments = "ts_" + ts;
-
             var process = new Process();
             process.StartInfo.FileName = FileS.GetAppBaseDir() + "BRIRIRIO-ESIR_Updater.exe";
-            process.StartInfo.Arguments = arguments;
+            process.StartInfo.Arguments = "ts_" + ts;
             process.Start();
             
             Environment.Exit(1);
