@@ -43,7 +43,7 @@ namespace ESIR.Tests
                 bool asked = false;
                 Ui.WhenOpen<FormOnTrayClose>(dialog => { asked = true; Ui.Find<Button>(dialog, "cancel").PerformClick(); });
                 var closing = new FormClosingEventArgs(CloseReason.UserClosing, false);
-                Call(main, "Form1_FormClosing", main, closing);
+                Call(main, "MainForm_FormClosing", main, closing);
                 Assert.True(asked);
                 Assert.True(closing.Cancel);
                 main.Dispose();

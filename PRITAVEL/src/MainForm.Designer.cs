@@ -41,7 +41,7 @@ namespace PRITAVEL
             this.lpfr_ip_textbox = new System.Windows.Forms.TextBox();
             this.label1 = new System.Windows.Forms.Label();
             this.ping_lpfr_button = new System.Windows.Forms.Button();
-            this.proizvodjac_lebel = new System.Windows.Forms.Label();
+            this.proizvodjac_label = new System.Windows.Forms.Label();
             this.notifyIcon1 = new System.Windows.Forms.NotifyIcon(this.components);
             this.settings_button = new System.Windows.Forms.Button();
             this.tabControl1.SuspendLayout();
@@ -297,15 +297,15 @@ namespace PRITAVEL
             this.ping_lpfr_button.UseVisualStyleBackColor = true;
             this.ping_lpfr_button.Click += new System.EventHandler(this.ping_lpfr_button_Click);
             // 
-            // proizvodjac_lebel
+            // proizvodjac_label
             // 
-            this.proizvodjac_lebel.AutoSize = true;
-            this.proizvodjac_lebel.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.5F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.proizvodjac_lebel.Location = new System.Drawing.Point(120, 320);
-            this.proizvodjac_lebel.Name = "proizvodjac_lebel";
-            this.proizvodjac_lebel.Size = new System.Drawing.Size(41, 15);
-            this.proizvodjac_lebel.TabIndex = 1;
-            this.proizvodjac_lebel.Text = "label1";
+            this.proizvodjac_label.AutoSize = true;
+            this.proizvodjac_label.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.5F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.proizvodjac_label.Location = new System.Drawing.Point(120, 320);
+            this.proizvodjac_label.Name = "proizvodjac_label";
+            this.proizvodjac_label.Size = new System.Drawing.Size(41, 15);
+            this.proizvodjac_label.TabIndex = 1;
+            this.proizvodjac_label.Text = "label1";
             // 
             // notifyIcon1
             // 
@@ -333,15 +333,15 @@ namespace PRITAVEL
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(493, 342);
             this.Controls.Add(this.settings_button);
-            this.Controls.Add(this.proizvodjac_lebel);
+            this.Controls.Add(this.proizvodjac_label);
             this.Controls.Add(this.tabControl1);
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.MaximizeBox = false;
             this.Name = "MainForm";
             this.Text = "IT-ESIR";
-            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.Form1_FormClosing);
-            this.Load += new System.EventHandler(this.Form1_Load);
-            this.Shown += new System.EventHandler(this.Form1_Shown);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.MainForm_FormClosing);
+            this.Load += new System.EventHandler(this.MainForm_Load);
+            this.Shown += new System.EventHandler(this.MainForm_Shown);
             this.tabControl1.ResumeLayout(false);
             this.tab1.ResumeLayout(false);
             this.tab1.PerformLayout();
@@ -355,7 +355,7 @@ namespace PRITAVEL
 
         private System.Windows.Forms.TabControl tabControl1;
         private System.Windows.Forms.TabPage tab1;
-        private System.Windows.Forms.Label proizvodjac_lebel;
+        private System.Windows.Forms.Label proizvodjac_label;
         private System.Windows.Forms.GroupBox groupBox2;
         private System.Windows.Forms.Button stop_esir_api;
         private System.Windows.Forms.Button start_esir_api;

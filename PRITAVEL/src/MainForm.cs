@@ -48,7 +48,7 @@ namespace PRITAVEL
             }));
         }
 
-        private void Form1_Load(object sender, EventArgs e)
+        private void MainForm_Load(object sender, EventArgs e)
         {
             InfoS info = InfoS.Ins;
             Text = InfoS.Ins.APP_MODEL_NAME;
@@ -57,10 +57,10 @@ namespace PRITAVEL
 
             lpfr_ip_textbox.Text = SettingsS.Ins.lpfrIP;
 
-            proizvodjac_lebel.Text = info.PROIZVODJAC_DOO + " | " + info.APP_MODEL_NAME + " verzija: " + info.VERZIJA
+            proizvodjac_label.Text = info.PROIZVODJAC_DOO + " | " + info.APP_MODEL_NAME + " verzija: " + info.VERZIJA
                 + " | ts: " + ServerS.Ins.app_timestamp;
 
-            proizvodjac_lebel.Left = (this.Width - proizvodjac_lebel.Width) / 2;
+            proizvodjac_label.Left = (this.Width - proizvodjac_label.Width) / 2;
 
             machine_id_label.Text = Algs.Instance.GetPCUniqueID();
         }
@@ -70,12 +70,12 @@ namespace PRITAVEL
         /// LPFR checks on the UI thread through Invoke; the worker closes the dialog through HideLoadingDialog, which lets ShowDialog return and
         /// Join complete.
         /// </summary>
-        private void Form1_Shown(object sender, EventArgs e)
+        private void MainForm_Shown(object sender, EventArgs e)
         {
             Thread thread = new Thread(() =>
             {
                 SystemS.Ins.Init();
-                // SystemS.Init reads the settings, after Form1_Load filled the box from the defaults.
+                // SystemS.Init reads the settings, after MainForm_Load filled the box from the defaults.
                 Invoke(new MethodInvoker(() => lpfr_ip_textbox.Text = SettingsS.Ins.lpfrIP));
 
                 // With no saved IP the LPFR is not contacted at startup. The checks read and write
@@ -159,7 +159,7 @@ namespace PRITAVEL
         /// Closing is always cancelled here; the dialogs decide whether the app really exits,
         /// depending on whether the window is shown or in the tray.
         /// </summary>
-        private void Form1_FormClosing(object sender, FormClosingEventArgs e)
+        private void MainForm_FormClosing(object sender, FormClosingEventArgs e)
         {
             e.Cancel = true;
             if (this.Visible == true)
