@@ -26,19 +26,16 @@ namespace PRITAVEL
             int default_index = -1;
             foreach (ManagementObject printer in mos.Get())
             {
-                object value1 = printer.GetPropertyValue("Name");
-                object value2 = printer.GetPropertyValue("Status");
-                object value3 = printer.GetPropertyValue("Default");
-                object value4 = printer.GetPropertyValue("Network");
+                object name = printer.GetPropertyValue("Name");
 
                 // The match uses exact object equality on the WMI name. If the saved printer no
                 // longer exists, nothing is preselected and SelectedIndex stays -1.
-                if (value1.Equals(SettingsS.Ins.printerName))
+                if (name.Equals(SettingsS.Ins.printerName))
                 {
                     default_index = counter;
                 }
 
-                printer_combo.Items.Add(value1);
+                printer_combo.Items.Add(name);
                 counter++;
             }
             if (default_index != -1)
@@ -118,22 +115,22 @@ namespace PRITAVEL
                 MessageBox.Show("Nepravilna veličina fonta");
                 return;
             }
-            // Not a copy: this is the shared settings instance, so every assignment below changes
-            // live settings even if a later step fails.
-            SettingsS copy = SettingsS.Ins;
+            // The shared settings instance: every assignment below changes live settings even if a
+            // later step fails.
+            SettingsS settings = SettingsS.Ins;
             // With no printer picked (the saved one is not installed) the name stays empty.
-            copy.printerName = printer_combo.SelectedItem?.ToString() ?? "";
-            copy.printerFontSize = size;
+            settings.printerName = printer_combo.SelectedItem?.ToString() ?? "";
+            settings.printerFontSize = size;
             // The combo is a DropDownList with index 0 always set in Load, so SelectedItem is
             // non-null here. The item is an int, parsed back through its string form.
-            copy.printerQRCodeSize = float.Parse(qr_size_combo.SelectedItem.ToString());
-            copy.startWithWindows = win_startup.Checked;
+            settings.printerQRCodeSize = float.Parse(qr_size_combo.SelectedItem.ToString());
+            settings.startWithWindows = win_startup.Checked;
             // The API is restarted only when the raw text differs from the stored port. The stored
             // value is trimmed, so a port typed with surrounding spaces compares unequal and
             // restarts the API on every accept.
             if (!esir_api_port_textbox.Text.Equals(SettingsS.Ins.esirAPIPort))
             {
-                copy.esirAPIPort = esir_api_port_textbox.Text.Trim();
+                settings.esirAPIPort = esir_api_port_textbox.Text.Trim();
                 // Stop must come before start so the new listener can bind after the old one
                 // releases its port.
                 RestS.Ins.StopRestAPI();
@@ -144,7 +141,7 @@ namespace PRITAVEL
                 // The startup registration runs only after the checkbox value is stored. Any
                 // exception here is swallowed, so the setting is still saved even when
                 // registration fails.
-                copy.SetRunOnStartup(copy.startWithWindows);
+                settings.SetRunOnStartup(settings.startWithWindows);
             }catch(Exception)
             {
 

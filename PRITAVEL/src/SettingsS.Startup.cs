@@ -54,10 +54,9 @@ namespace PRITAVEL
         {
             // ako settings.json postoji, ucitaj sacuvana podesavanja
             string appBaseDir = Singletons.FileS.GetAppBaseDir();
-            // The name reads the other way round: this is true when a saved settings file exists,
-            // and only then are stored values loaded over the defaults.
-            bool isFirstRun = File.Exists(appBaseDir + "\\data\\settings.json");
-            if (isFirstRun)
+            // Only when a saved settings file exists are stored values loaded over the defaults.
+            bool settingsExist = File.Exists(appBaseDir + "\\data\\settings.json");
+            if (settingsExist)
             {
                 try
                 {
@@ -87,9 +86,9 @@ namespace PRITAVEL
                     // the WMI query throws, the outer catch keeps the loaded name unchecked.
                     ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * from Win32_Printer");
 
-                    foreach (ManagementObject printer_name in searcher.Get())
+                    foreach (ManagementObject printer in searcher.Get())
                     {
-                        if (printer_name.GetPropertyValue("Name").Equals(printerName))
+                        if (printer.GetPropertyValue("Name").Equals(printerName))
                         {
                             printerFound = true;
                             break;
@@ -138,13 +137,13 @@ namespace PRITAVEL
 
         public void SetRunOnStartup(bool runAtStartup)
         {
-            string AppBaseDir = Singletons.FileS.GetAppBaseDir();
+            string appBaseDir = Singletons.FileS.GetAppBaseDir();
 
             // brisanje stare vbs skripte
             try
             {
-                if (File.Exists(AppBaseDir + "\\briririo-lpfr_startup.vbs"))
-                    File.Delete(AppBaseDir + "\\briririo-lpfr_startup.vbs");
+                if (File.Exists(appBaseDir + "\\briririo-lpfr_startup.vbs"))
+                    File.Delete(appBaseDir + "\\briririo-lpfr_startup.vbs");
             }
             catch (Exception) { }
 
@@ -164,18 +163,18 @@ namespace PRITAVEL
             if (runAtStartup)
             {
                 // povezati aplikaciju sa pokretanjem racunara
-                Singletons.FileS.WriteAllText(AppBaseDir + "\\briririo-esir_startup.vbs",
+                Singletons.FileS.WriteAllText(appBaseDir + "\\briririo-esir_startup.vbs",
                         "on error resume next" + "\n" +
-                        "CreateObject(\"Wscript.Shell\").Run \"\"\"" + AppBaseDir + "BRIRIRIO-ESIR.exe\"\"\", 0, True");
+                        "CreateObject(\"Wscript.Shell\").Run \"\"\"" + appBaseDir + "BRIRIRIO-ESIR.exe\"\"\", 0, True");
                 // The Run entry points at the script, not the exe, so the program starts hidden at
                 // logon.
-                key.SetValue("briririo-esir_startup.vbs", Path.Combine(AppBaseDir, "briririo-esir_startup.vbs"));
+                key.SetValue("briririo-esir_startup.vbs", Path.Combine(appBaseDir, "briririo-esir_startup.vbs"));
             }
             else
             {
                 // Turning the option off removes the Run entry and its script.
                 key.DeleteValue("briririo-esir_startup.vbs", false);
-                File.Delete(AppBaseDir + "\\briririo-esir_startup.vbs");
+                File.Delete(appBaseDir + "\\briririo-esir_startup.vbs");
             }
             // zatvoriti registry kljuc
             key.Close();

@@ -21,18 +21,8 @@ namespace System.Management
             var list = new List<ManagementObject>();
             if (query.IndexOf("Win32_Printer", StringComparison.OrdinalIgnoreCase) < 0)
                 throw new ManagementException("Not supported off Windows: " + query);
-            string defaultName = new PrinterSettings().PrinterName;
             foreach (string name in PrinterSettings.InstalledPrinters)
-            {
-                var settings = new PrinterSettings { PrinterName = name };
-                list.Add(new ManagementObject(new Dictionary<string, object>
-                {
-                    { "Name", name },
-                    { "Status", settings.IsValid ? "OK" : "Unknown" },
-                    { "Default", name == defaultName },
-                    { "Network", name.StartsWith(@"\\") },
-                }));
-            }
+                list.Add(new ManagementObject(new Dictionary<string, object> { { "Name", name } }));
             return new ManagementObjectCollection(list);
         }
     }
