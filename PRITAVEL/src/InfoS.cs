@@ -60,9 +60,7 @@ namespace PRITAVEL
         {
             get
             {
-                // This is returned as a single string exactly as written. Its part after the slash
-                // matches VERZIJA, so the two are changed together.
-                return "1140/0.1";
+                return "1140/" + VERZIJA;
             }
         }
     }

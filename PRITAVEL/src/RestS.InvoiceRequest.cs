@@ -49,7 +49,7 @@ namespace PRITAVEL
         {
             byte[] buffer = null;
             response.StatusCode = status;
-            if (textResp == true)
+            if (textResp)
             {
                 response.ContentType = "Application/text";
             }
@@ -85,7 +85,7 @@ namespace PRITAVEL
 
             sb.Append("{\"invoiceType\": " + jsonStr(req.invoiceType) + ",\"transactionType\": " + jsonStr(req.transactionType) + ",");
 
-            if (includeEisrVreme(req.invoiceType, req.transactionType) == true)
+            if (includeEsirVreme(req.invoiceType, req.transactionType))
                 sb.Append("\"dateAndTimeOfIssue\": " + jsonStr(req.advanceDateTime) + ",");
 
             // Buyer id and cost center are written only for order-id transactions or advance
@@ -201,7 +201,7 @@ namespace PRITAVEL
             return JsonConvert.ToString(Convert.ToString(value));
         }
 
-        private bool includeEisrVreme(string invType, string transType)
+        private bool includeEsirVreme(string invType, string transType)
         {
             // Issue date is sent only for a sale advance invoice. Transaction type is matched as
             // "0" or "sale" and invoice type as "4" or "advance", case-insensitively.
