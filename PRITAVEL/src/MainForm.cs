@@ -1,10 +1,8 @@
 using System;
 using System.Drawing;
-using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using PRITAVEL.Singletons;
-using Newtonsoft.Json;
 
 namespace PRITAVEL
 {

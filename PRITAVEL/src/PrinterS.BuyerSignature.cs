@@ -1,22 +1,3 @@
-using System;
-using System.Data.SQLite;
-using Microsoft.CSharp.RuntimeBinder;
-using System.Drawing.Drawing2D;
-using System.Drawing.Printing;
-using System.Linq.Expressions;
-using System.Net.Http;
-
-
-using System.Runtime.CompilerServices;
-using System.Windows.Forms;
-using Cyrillic.Convert;
-using DnsClient;
-using Microsoft.Win32;
-using QRCoder;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
-using System.Management;
-
 namespace PRITAVEL
 {
     internal partial class PrinterS

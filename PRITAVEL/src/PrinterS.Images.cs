@@ -4,10 +4,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Drawing.Printing;
-using System.Drawing.Text;
-using System.Windows.Forms;
 using Color = System.Drawing.Color;
-using PrinterSettings = System.Drawing.Printing.PrinterSettings;
 using QrCode = QRCoder.QRCode;
 
 namespace PRITAVEL

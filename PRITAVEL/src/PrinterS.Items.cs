@@ -1,9 +1,5 @@
 using System.Collections.Generic;
-using System.Drawing.Printing;
 using System.Text;
-using System;
-using System.Management;
-using Newtonsoft.Json;
 using PRITAVEL.Data;
 using PRITAVEL.Singletons;
 

@@ -1,12 +1,3 @@
-using System;
-using System.Diagnostics.Contracts;
-using System.IO.Ports;
-using System.Management;
-using System.Runtime.Remoting.Messaging;
-using System.Windows.Forms;
-using static PRITAVEL.Program;
-using static System.Net.Mime.MediaTypeNames;
-
 namespace PRITAVEL
 {
     internal partial class PrinterS

@@ -1,7 +1,3 @@
-using System;
-using System.Net.Http;
-using System.Drawing.Printing;
-
 namespace PRITAVEL
 {
     internal partial class PrinterS

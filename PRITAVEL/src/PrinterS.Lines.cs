@@ -1,7 +1,5 @@
 using System;
-using System.Linq;
 using System.Text;
-using System.Windows.Forms;
 
 namespace PRITAVEL
 {

@@ -1,6 +1,3 @@
-using System.Drawing.Printing;
-using System.Windows.Forms;
-
 namespace PRITAVEL
 {
     internal partial class PrinterS

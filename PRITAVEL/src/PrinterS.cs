@@ -1,17 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.Drawing.Printing;
 using System.Drawing.Text;
 using System.IO;
-using Newtonsoft.Json;
 using System.Text;
-using System.Net.NetworkInformation;
-using System.IO.Ports;
 using PRITAVEL.Data;
-using PRITAVEL;
-using System.Management;
 
 namespace PRITAVEL
 {

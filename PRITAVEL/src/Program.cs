@@ -1,7 +1,6 @@
 using PRITAVEL.Singletons;
 using System;
 using System.IO;
-using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;

@@ -7,8 +7,6 @@ using System.Collections.Specialized;
 using System.Globalization;
 using System.IO;
 using System.Net;
-using System.Net.Http;
-using System.Security.AccessControl;
 using System.Text;
 
 namespace PRITAVEL

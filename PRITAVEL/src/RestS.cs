@@ -1,9 +1,7 @@
 using PRITAVEL.Singletons;
-using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Net;
-using System.Net.Http;
 using System.Threading;
 
 namespace PRITAVEL

@@ -2,9 +2,7 @@ using Microsoft.Win32;
 using Newtonsoft.Json;
 using System;
 using System.IO;
-using System.IO.Ports;
 using System.Management;
-using System.Windows.Forms;
 
 namespace PRITAVEL
 {

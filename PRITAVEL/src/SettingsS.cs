@@ -1,8 +1,6 @@
 using System;
 using System.IO;
-using System.Text;
 using Newtonsoft.Json;
-using static System.Windows.Forms.VisualStyles.VisualStyleElement;
 
 namespace PRITAVEL
 {

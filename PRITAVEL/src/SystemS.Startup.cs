@@ -1,8 +1,6 @@
 using PRITAVEL.Singletons;
 using PRITAVEL.VPFR;
-using Newtonsoft.Json;
 using System;
-using System.Windows.Forms;
 
 namespace PRITAVEL
 {

@@ -1,7 +1,6 @@
 using Cyrillic.Convert;
 using DeviceId;
 using System.Globalization;
-using System.Security.Cryptography;
 
 namespace PRITAVEL.Singletons
 {

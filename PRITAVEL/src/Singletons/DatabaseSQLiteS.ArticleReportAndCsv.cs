@@ -1,5 +1,4 @@
 using PRITAVEL.Data;
-using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;

@@ -1,10 +1,7 @@
-using Newtonsoft.Json;
 using System.Collections.Generic;
-using System.Data;
 using System.Data.SQLite;
 using PRITAVEL.Data;
 using System.Text;
-using System.Data.Common;
 using System.Globalization;
 
 namespace PRITAVEL.Singletons

@@ -1,7 +1,5 @@
-using QRCoder;
 using System;
 using System.Data.SQLite;
-using System.Windows.Forms;
 
 namespace PRITAVEL.Singletons
 {

@@ -1,12 +1,9 @@
 using PRITAVEL.Data;
-using PRITAVEL.Singletons;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
-using System.Data;
 using System.Data.Common;
 using System.Data.SQLite;
-using static System.Net.Mime.MediaTypeNames;
 
 namespace PRITAVEL.Singletons
 {

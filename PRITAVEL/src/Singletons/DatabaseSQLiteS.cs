@@ -1,4 +1,3 @@
-using PRITAVEL;
 using Newtonsoft.Json;
 using System;
 using System.Data.SQLite;

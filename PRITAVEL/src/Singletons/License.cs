@@ -1,9 +1,5 @@
-using PRITAVEL.Singletons;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using System;
-using System.Windows;
-using System.Windows.Forms;
 
 namespace PRITAVEL.Singletons
 {

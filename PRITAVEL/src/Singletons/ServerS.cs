@@ -1,4 +1,3 @@
-using PRITAVEL.Singletons;
 using PRITAVEL.VPFR;
 using Newtonsoft.Json;
 using System;

@@ -1,7 +1,3 @@
-using System;
-using System.Linq;
-using System.Threading;
-
 namespace PRITAVEL.Singletons
 {
     internal partial class TaxRatesS

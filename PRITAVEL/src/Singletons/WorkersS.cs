@@ -1,4 +1,3 @@
-using PRITAVEL.Singletons;
 using System;
 using System.IO;
 using System.Threading;
