@@ -359,7 +359,7 @@ namespace PRITAVEL
             try
             {
                 dynamic result = Newtonsoft.Json.JsonConvert.DeserializeObject(lpfr_response);
-                if (!(result == null) && result.isPinRequired == false)
+                if (result != null && result.isPinRequired == false)
                 {
                     lpfr_pin_ui.Text = "PIN UNET";
                     lpfr_pin_ui.BackColor = Color.LightGreen;

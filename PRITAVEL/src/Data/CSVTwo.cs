@@ -7,7 +7,6 @@ namespace PRITAVEL.Data
         public float kolicina;
         public float prod_cena;
 
-        #region CUSTOM SPECIFIC
         /// <summary>
         /// Quantity is ignored, so rows for the same item and price match at any quantity. Throws
         /// if gtin is null or o is null.
@@ -20,7 +19,6 @@ namespace PRITAVEL.Data
                         return true;
             return false;
         }
-        #endregion
     }
 
 }

@@ -77,9 +77,7 @@ namespace PRITAVEL.Singletons
         public string FormatFloatDecimals(float f)
         {
             // Always two decimals and at least one integer digit: 0.5f gives "0,50".
-            string formatedStr = f.ToString("###,0.00", numberFormat);
-
-            return formatedStr;
+            return f.ToString("###,0.00", numberFormat);
         }
     }
 }
