@@ -6,7 +6,7 @@
 #   writes OUT_DIR/NAME, a self-signed PKCS#12 (.pfx) that Mono can read.
 # The subject values default to the FiscalApi stand-in's seller data; override them with
 # CERT_O (company), CERT_OU (shop) and CERT_SERIAL (JID). With CERT_TIN (PIB) set, the TIN is put
-# in an extension found through the first Enhanced Key Usage OID, the way getTinAndTaxCoreURL
+# in an extension found through the first Enhanced Key Usage OID, the way getTin
 # looks for it (an OID that starts with the EKU's first 7 characters and ends in 6, raw value the
 # TIN as text).
 #
