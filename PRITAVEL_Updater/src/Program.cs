@@ -90,8 +90,8 @@ namespace PRITAVEL_Updater
             {
                 WebClient wc = new WebClient();
                 wc.Headers.Add("version", timestamp);
-                byte[] Bin = wc.DownloadData(license_server + "/esir/v2/download-update");
-                File.WriteAllBytes("update.zip", Bin);
+                byte[] updateZip = wc.DownloadData(license_server + "/esir/v2/download-update");
+                File.WriteAllBytes("update.zip", updateZip);
 
                 ZipArchive archive = ZipFile.Open("update.zip", ZipArchiveMode.Read);
 
