@@ -1,5 +1,9 @@
+using PRITAVEL.Singletons;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using System;
+using System.Windows;
+using System.Windows.Forms;
 
 namespace PRITAVEL.Singletons
 {
